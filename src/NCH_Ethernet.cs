@@ -1,0 +1,332 @@
+using System;
+using System.Data;
+using System.Collections;
+using System.Xml.Serialization;
+
+using Albetro.NodeEngine;
+
+/// <summary>
+/// Summary description for NCH_Ethernet.
+/// </summary>
+class NCH_Ethernet : NodeClassHelper
+{
+	/// <summary>
+	/// Matches both plain Ethernet interfaces and link aggregations, ignoring case, so one helper
+	/// keeps the two in step.
+	/// </summary>
+	public static bool AppliesTo(NodeClass nc)
+	{
+		return (string.Compare(nc.Name, "Ethernet", true) == 0 ||
+				string.Compare(nc.Name, "LinkAggregation", true) == 0);
+	}
+
+	/// <summary>
+	/// Only link aggregations get the membership check; every other class goes straight to the
+	/// default validation.
+	/// </summary>
+	public override bool Validate(Node node)
+	{
+        // This name test is case-sensitive, unlike AppliesTo, so a differently cased class name
+        // skips the check.
+        if (String.Compare(node.Class.Name, "LinkAggregation", false) == 0)
+        {
+            ListView rsEthernet = M.queryNS(node.NS, "LinkAggregation");
+            if (rsEthernet != null)
+            {
+                ArrayList ifReferences;
+                NodeProperty npMember = node.GetProperty("Members");
+                // Members of the aggregation being saved are read at the saved version, while
+                // other aggregations are compared at their registered version below.
+                ifReferences = npMember.GetAllReferences(NodeVersion.Saved);
+                if (ifReferences != null)
+                {
+                    foreach (object o in ifReferences)
+                    {
+                        // got interface node in LA
+                        Node nodeInterfaceInLA = M.obj2Node(o);
+                        // A reference that is set but does not resolve to a node is skipped rather
+                        // than reported.
+                        if (nodeInterfaceInLA == null && o != null)
+                            continue;
+
+                        foreach (Node laInterfaceToCheck in rsEthernet)
+                        {
+                            // Skipping the node itself stops an aggregation from clashing with its
+                            // own member list.
+                            if (laInterfaceToCheck != null && laInterfaceToCheck != node)
+                            {
+                                ArrayList refArrayToCheck = laInterfaceToCheck.GetProperty("Members").GetAllReferences(NodeVersion.Registered);
+                                // An interface may belong to at most one aggregation; the first
+                                // clash found sets the error on Members and stops the check.
+                                if (refArrayToCheck.Contains(nodeInterfaceInLA))
+                                {
+                                    string strError = String.Format("{0} is already a member of {1}", nodeInterfaceInLA.Name, laInterfaceToCheck.Name);
+                                    npMember.LastError = Err.Custom(strError);
+                                    // The query result is disposed on both the error path and the
+                                    // normal path.
+                                    rsEthernet.Dispose();
+                                    return false;
+                                }
+                            }
+                        }
+                    }
+                }
+                rsEthernet.Dispose();
+            }
+        }
+
+        return M.alwaysValidate(node);
+	}
+
+    /// <summary>
+    /// Reruns the Ethernet post-edit logic on every Ethernet node in the set, so member comments
+    /// and auto routes follow a change to any aggregation.
+    /// </summary>
+    public void OnLAInterfaceEdit(Node node)
+    {
+        ListView rsEthernet = M.queryNS(node.NS, "Ethernet");
+        if (rsEthernet != null)
+        {
+            foreach (Node ethNode in rsEthernet)
+            {
+                if (ethNode != null)
+                {
+                    PostEndEdit(ethNode);
+                }
+            }
+            rsEthernet.Dispose();
+        }
+    }
+
+    public override void OnDelete(Node node)
+    {
+        if (String.Compare(node.Class.Name, "LinkAggregation", false) == 0)
+        {
+            // The flag is raised only while member interfaces are refreshed after an aggregation
+            // is deleted, and cleared afterwards.
+            M.indelNCH = true;
+            OnLAInterfaceEdit(node);
+            M.indelNCH = false;
+        }
+    }
+
+    public override void OnDisable(Node node)
+    {
+        // Disabling an aggregation is treated exactly like deleting it.
+        OnDelete(node);
+    }
+
+    public override void PostEndEdit(Node nodeEthernet)
+    {
+        // Only the master firewall node rewrites derived entries; on other nodes nothing changes.
+        if (!M.isMasterFwNodeIgnoreHA(nodeEthernet))
+            return;
+
+        // Enqueued before any field checks, so even an incomplete interface is queued.
+        M.enqueueNodeNCH(nodeEthernet);
+
+        string slInterfaceName  = M.obj2String(nodeEthernet.GetValue("Name"));
+        if (slInterfaceName == null)
+            return;
+
+        Node nodeNetwork    = M.obj2Node(nodeEthernet.GetValue("Network"));
+        if (nodeNetwork == null)
+            return;
+
+        // Any missing or unreadable field below ends the update silently, leaving earlier derived
+        // entries as they were.
+        Int64? nMetric      = M.alIsAlright(nodeEthernet.GetValue("Metric"));
+        if (nMetric == null)
+            return;
+
+        bool? bDHCP         = (bool?)M.obj2Bool(nodeEthernet.GetValue("DHCPEnabled"));
+        if (bDHCP == null)
+            return;
+        bool? bAutoSwitch   = (bool?)M.obj2Bool(nodeEthernet.GetValue("AutoSwitchRoute"));
+        if (bAutoSwitch == null)
+            return;
+        bool? bAutoNet      = (bool?)M.obj2Bool(nodeEthernet.GetValue("AutoInterfaceNetworkRoute"));
+        if (bAutoNet == null)
+            return;
+        bool? bAutoDef      = (bool?)M.obj2Bool(nodeEthernet.GetValue("AutoDefaultGatewayRoute"));
+        if (bAutoDef == null)
+            return;
+
+        Node nodeDef        = M.obj2Node(nodeEthernet.GetValue("DefaultGateway"));
+
+        // An aggregation refreshes its members instead of tagging itself with a comment.
+        if (String.Compare(nodeEthernet.Class.Name, "LinkAggregation", false) == 0)
+        {
+            OnLAInterfaceEdit(nodeEthernet);
+        }
+        else
+        {
+            string slcmt = null;
+            bool bLA = false;
+            NodeProperty npCmt = nodeEthernet.GetProperty("Comments");
+            if (npCmt != null)
+                slcmt = M.obj2String(npCmt.GetValue());
+
+            // A comment that starts with "LinkAggregation " marks an interface tagged as an
+            // aggregation member.
+            if (slcmt != null && slcmt.StartsWith("LinkAggregation "))
+                bLA = true;
+
+            string newComment = null;
+            Node nodeLA = M.getLAMember(nodeEthernet);
+            if (nodeLA != null)
+            {
+                // A member interface never gets DHCP or its own automatic routes; these overrides
+                // feed the route updates below.
+                bAutoSwitch = false; bAutoNet = false; bAutoDef = false; bDHCP = false;
+                if (!bLA)
+                {
+                    string oldComment = (slcmt != null ? slcmt : "");
+                    // For example, a member of "la1" with comment "uplink" becomes
+                    // "LinkAggregation la1. uplink".
+                    newComment = String.Concat(M.formatString("LinkAggregation {0}. ", nodeLA.Name), oldComment);
+                }
+            }
+            else if (bLA)
+            {
+                // Strips the tag up to its first dot plus leading spaces, so "LinkAggregation la1.
+                // uplink" goes back to "uplink".
+                int dot = slcmt.IndexOf(".", "LinkAggregation ".Length);
+                if (dot != -1)
+                {
+                    newComment = slcmt.Remove(0, dot + 1);
+                    while (newComment.StartsWith(" "))
+                        newComment = newComment.Remove(0, 1);
+                }
+            }
+
+            if (newComment != null)
+            {
+                // Writing the comment ends the edit again, which re-enters PostEndEdit; returning
+                // here leaves the route work to that second pass.
+                nodeEthernet.BeginEdit();
+                npCmt.SetValue(newComment);
+                nodeEthernet.EndEdit();
+                return;
+            }
+        }
+
+        byte nDHCP = (byte)(bDHCP == true ? 1 : 0);
+        // When the DHCP queue takes the interface, static route handling stops here.
+        if (M.enqueueNodeDHCP(nodeEthernet, slInterfaceName, (nDHCP != 0)))
+            return;
+
+        NodeClass ncIP4 = nodeEthernet.NS.Schemas.FindClassIgnoreCondition("IP4Address");
+        if (ncIP4 == null)
+            return;
+
+        Node nodeIntfListIP4 = M.findNodeNCH(nodeEthernet.NS);
+        if (nodeIntfListIP4 == null)
+            return;
+
+        byte nAutoSwitch = (byte)(bAutoSwitch==true?1:0);
+        M.udpateRouteEntryNCH(nAutoSwitch!=0, "SwitchRoute", 
+            nodeIntfListIP4, nodeEthernet, nodeNetwork, nMetric, bAutoSwitch);
+
+        // The interface network route is only made when the switch route is off, so the two never
+        // both exist for one interface.
+        byte nIntflNetwork = ((bAutoSwitch!=true && bAutoNet==true)?(byte)1:(byte)0);
+        M.udpateRouteEntryNCH(nIntflNetwork!=0, "Route", 
+            nodeIntfListIP4, nodeEthernet, nodeNetwork, nMetric, bAutoSwitch);
+
+        Node _nodeNetInNetlist = M.FindItemInNetListNS("all-nets", nodeEthernet.NS, ncIP4);
+        if (_nodeNetInNetlist == null)
+            return;
+        // The default route needs both the flag and a gateway; with no gateway any existing entry
+        // is removed.
+        byte nAutoDef = ((bAutoDef==true && nodeDef!=null)?(byte)1:(byte)0);
+        M.updateDefRouteEntryNCH(nAutoDef!=0, "Route", 
+            nodeIntfListIP4, nodeEthernet, nodeDef, _nodeNetInNetlist, nMetric);
+
+
+        ///////////////////////////////////////////////////////////////////////
+        ////// Do IPv6 mangle
+        NodeClass ncIP6 = nodeEthernet.NS.Schemas.FindClassIgnoreCondition("IP6Address");
+        if (ncIP6 == null)
+            return;
+
+        Node _nodeNetIPv6InNetlist = M.FindItemInNetListNS("all-nets6", nodeEthernet.NS, ncIP6);
+        if (_nodeNetIPv6InNetlist == null)
+            return;
+
+        bool? _useIPv6 = (bool?)M.obj2Bool(nodeEthernet.GetValue("EnableIPv6"));
+        if (_useIPv6 == null) return;
+        // With IPv6 off, the IPv6 routes and router advertisement are removed, whatever their
+        // other settings say.
+        if (_useIPv6 != true)
+        {
+            M.udpateRouteEntryNCH(false, "Route6", 
+                    nodeIntfListIP4, nodeEthernet, null,
+                    nMetric, null);
+            M.updateDefRouteEntryNCH(false, "Route6", 
+                nodeIntfListIP4, nodeEthernet, null,
+                _nodeNetIPv6InNetlist, nMetric);
+
+            M.updateRouterAdvNode(false, nodeEthernet, null);
+            return;
+        }
+
+        bool? _dhcp6enabled = (bool?)M.obj2Bool(nodeEthernet.GetValue("DHCPv6Enabled"));
+        if (_dhcp6enabled == null) return;
+
+        byte _chhcp6 = (byte)((_dhcp6enabled==true)?1:0);
+        if (M.enqueueNodeDHCPv6(nodeEthernet, slInterfaceName, (_chhcp6 != 0)))
+            return;
+
+        //// SLAAC + RA
+        bool? _useAlla;
+        _useAlla = (bool?)M.obj2Bool(nodeEthernet.GetValue("AutoIPv6IP"));
+        if (_useAlla == null) return;
+        
+        bool? _useRA;
+        _useRA = (bool?)M.obj2Bool(nodeEthernet.GetValue("RouterDiscovery"));
+        if (_useRA == null) return;
+
+        byte _ch_alla = (byte)((_useAlla==true)?1:0);
+        byte _ch_ra = (byte)((_useRA==true)?1:0);
+        _chhcp6 = (byte)((_dhcp6enabled==true)?1:0);
+        // When the SLAAC and router discovery queue takes the interface, no static IPv6 routes are
+        // written.
+        if (M.enqueueNodeAlla(nodeEthernet, slInterfaceName, (_chhcp6 != 0), (_ch_ra != 0), (_ch_alla != 0)))
+            return;
+
+        Node _nodeIPv6 = M.obj2Node(nodeEthernet.GetValue("IPv6Network"));
+        if (_nodeIPv6 == null)
+            return;
+        
+        Node _nodedefIPv6 = M.obj2Node(nodeEthernet.GetValue("IPv6DefaultGateway"));
+        
+        // Unlike IPv4, the IPv6 network route ignores the switch-route setting.
+        byte _nwIPv6_autosw_updateroute = (byte)((bAutoNet==true)?1:0);
+        M.udpateRouteEntryNCH(_nwIPv6_autosw_updateroute != 0, "Route6",
+            nodeIntfListIP4, nodeEthernet, _nodeIPv6, nMetric, null);
+
+        byte  _nAuotSwIPv6Route = ((bAutoDef==true && _nodedefIPv6!=null)?(byte)1:(byte)0);
+        M.updateDefRouteEntryNCH(_nAuotSwIPv6Route != 0, "Route6",
+            nodeIntfListIP4, nodeEthernet, _nodedefIPv6, _nodeNetIPv6InNetlist, nMetric);
+
+        bool? _useRouteAdvertisement;
+        _useRouteAdvertisement = (bool?)M.obj2Bool(nodeEthernet.GetValue("EnableRouterAdvertisement"));
+        if (_useRouteAdvertisement == null) return;
+        
+        byte _useRouteAdvertisement_bool = (byte)((_useRouteAdvertisement==true)?1:0);
+
+        M.updateRouterAdvNode(_useRouteAdvertisement_bool != 0, nodeEthernet, _nodeIPv6);
+    }
+
+    /// <summary>
+    /// With no node set the instance is 0; otherwise the high-availability node ID is used.
+    /// </summary>
+    public override uint GetInstanceToUse(NodeSet ns, NodeClassProperty ncp)
+    {
+        if (ns == null)
+            return 0;
+
+        return HA.GetHighAvailNodeID(ns);
+    }
+}

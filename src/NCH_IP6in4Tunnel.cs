@@ -1,0 +1,41 @@
+using System;
+using System.Data;
+using System.Xml.Serialization;
+
+using Albetro.NodeEngine;
+
+/// <summary>
+/// Keeps the automatic IPv6 route of a 6in4 tunnel in step with its network and metric.
+/// </summary>
+class NCH_IP6in4Tunnel : NodeClassHelper
+{
+	public static bool AppliesTo(NodeClass nc)
+	{
+		return (string.Compare(nc.Name, "IP6in4Tunnel", true) == 0);
+	}
+
+	
+	public override void PostEndEdit(Node node6in4Tunnel)
+	{
+		if(!M.isMasterFwNodeIgnoreHA(node6in4Tunnel)) return;
+		M.enqueueNodeNCH(node6in4Tunnel);
+		Node nodeNetwork = M.obj2Node(node6in4Tunnel.GetValue("Network"));
+		
+		if(nodeNetwork == null) return;
+		
+		Int64? nMetric = M.alIsAlright(node6in4Tunnel.GetValue("Metric"));
+		if(nMetric == null) return;
+			
+		bool? bAutoNet = (bool?)M.obj2Bool(node6in4Tunnel.GetValue("AutoInterfaceNetworkRoute"));
+		if(bAutoNet == null) return;
+		
+		Node nodeIntfList = M.findNodeNCH(node6in4Tunnel.NS);
+		if(nodeIntfList == null) return;
+		
+		// The route goes into the IPv6 table, since the tunnel carries IPv6 over IPv4.
+		byte a = (bAutoNet == true) ? (byte)1 : (byte)0;
+		M.udpateRouteEntryNCH(a!=0,
+			"Route6", 
+			nodeIntfList, node6in4Tunnel, nodeNetwork, nMetric, null);
+	}
+}
