@@ -30,7 +30,7 @@ class NCH_Ethernet : NodeClassHelper
         // skips the check.
         if (String.Compare(node.Class.Name, "LinkAggregation", false) == 0)
         {
-            ListView rsEthernet = M.queryNS(node.NS, "LinkAggregation");
+            ListView rsEthernet = Module1.CreateClassListView(node.NS, "LinkAggregation");
             if (rsEthernet != null)
             {
                 ArrayList ifReferences;
@@ -43,7 +43,7 @@ class NCH_Ethernet : NodeClassHelper
                     foreach (object o in ifReferences)
                     {
                         // got interface node in LA
-                        Node nodeInterfaceInLA = M.obj2Node(o);
+                        Node nodeInterfaceInLA = Module1.AsNode(o);
                         // A reference that is set but does not resolve to a node is skipped rather
                         // than reported.
                         if (nodeInterfaceInLA == null && o != null)
@@ -75,7 +75,7 @@ class NCH_Ethernet : NodeClassHelper
             }
         }
 
-        return M.alwaysValidate(node);
+        return base.Validate(node);
 	}
 
     /// <summary>
@@ -84,7 +84,7 @@ class NCH_Ethernet : NodeClassHelper
     /// </summary>
     public void OnLAInterfaceEdit(Node node)
     {
-        ListView rsEthernet = M.queryNS(node.NS, "Ethernet");
+        ListView rsEthernet = Module1.CreateClassListView(node.NS, "Ethernet");
         if (rsEthernet != null)
         {
             foreach (Node ethNode in rsEthernet)
@@ -104,9 +104,9 @@ class NCH_Ethernet : NodeClassHelper
         {
             // The flag is raised only while member interfaces are refreshed after an aggregation
             // is deleted, and cleared afterwards.
-            M.indelNCH = true;
+            Module1.suppressLinkAggregationLookup = true;
             OnLAInterfaceEdit(node);
-            M.indelNCH = false;
+            Module1.suppressLinkAggregationLookup = false;
         }
     }
 
@@ -119,40 +119,40 @@ class NCH_Ethernet : NodeClassHelper
     public override void PostEndEdit(Node nodeEthernet)
     {
         // Only the master firewall node rewrites derived entries; on other nodes nothing changes.
-        if (!M.isMasterFwNodeIgnoreHA(nodeEthernet))
+        if (!Module1.ShouldLookupReferences(nodeEthernet))
             return;
 
         // Enqueued before any field checks, so even an incomplete interface is queued.
-        M.enqueueNodeNCH(nodeEthernet);
+        Module1.RenumberSNMPIndexes(nodeEthernet);
 
-        string slInterfaceName  = M.obj2String(nodeEthernet.GetValue("Name"));
+        string slInterfaceName  = Module1.AsString(nodeEthernet.GetValue("Name"));
         if (slInterfaceName == null)
             return;
 
-        Node nodeNetwork    = M.obj2Node(nodeEthernet.GetValue("Network"));
+        Node nodeNetwork    = Module1.AsNode(nodeEthernet.GetValue("Network"));
         if (nodeNetwork == null)
             return;
 
         // Any missing or unreadable field below ends the update silently, leaving earlier derived
         // entries as they were.
-        Int64? nMetric      = M.alIsAlright(nodeEthernet.GetValue("Metric"));
+        Int64? nMetric      = (int?)Module1.hl(nodeEthernet.GetValue("Metric"));
         if (nMetric == null)
             return;
 
-        bool? bDHCP         = (bool?)M.obj2Bool(nodeEthernet.GetValue("DHCPEnabled"));
+        bool? bDHCP         = (bool?)Module1.hw(nodeEthernet.GetValue("DHCPEnabled"));
         if (bDHCP == null)
             return;
-        bool? bAutoSwitch   = (bool?)M.obj2Bool(nodeEthernet.GetValue("AutoSwitchRoute"));
+        bool? bAutoSwitch   = (bool?)Module1.hw(nodeEthernet.GetValue("AutoSwitchRoute"));
         if (bAutoSwitch == null)
             return;
-        bool? bAutoNet      = (bool?)M.obj2Bool(nodeEthernet.GetValue("AutoInterfaceNetworkRoute"));
+        bool? bAutoNet      = (bool?)Module1.hw(nodeEthernet.GetValue("AutoInterfaceNetworkRoute"));
         if (bAutoNet == null)
             return;
-        bool? bAutoDef      = (bool?)M.obj2Bool(nodeEthernet.GetValue("AutoDefaultGatewayRoute"));
+        bool? bAutoDef      = (bool?)Module1.hw(nodeEthernet.GetValue("AutoDefaultGatewayRoute"));
         if (bAutoDef == null)
             return;
 
-        Node nodeDef        = M.obj2Node(nodeEthernet.GetValue("DefaultGateway"));
+        Node nodeDef        = Module1.AsNode(nodeEthernet.GetValue("DefaultGateway"));
 
         // An aggregation refreshes its members instead of tagging itself with a comment.
         if (String.Compare(nodeEthernet.Class.Name, "LinkAggregation", false) == 0)
@@ -165,7 +165,7 @@ class NCH_Ethernet : NodeClassHelper
             bool bLA = false;
             NodeProperty npCmt = nodeEthernet.GetProperty("Comments");
             if (npCmt != null)
-                slcmt = M.obj2String(npCmt.GetValue());
+                slcmt = Module1.AsString(npCmt.GetValue());
 
             // A comment that starts with "LinkAggregation " marks an interface tagged as an
             // aggregation member.
@@ -173,7 +173,7 @@ class NCH_Ethernet : NodeClassHelper
                 bLA = true;
 
             string newComment = null;
-            Node nodeLA = M.getLAMember(nodeEthernet);
+            Node nodeLA = Module1.FindLinkAggregation(nodeEthernet);
             if (nodeLA != null)
             {
                 // A member interface never gets DHCP or its own automatic routes; these overrides
@@ -184,7 +184,7 @@ class NCH_Ethernet : NodeClassHelper
                     string oldComment = (slcmt != null ? slcmt : "");
                     // For example, a member of "la1" with comment "uplink" becomes
                     // "LinkAggregation la1. uplink".
-                    newComment = String.Concat(M.formatString("LinkAggregation {0}. ", nodeLA.Name), oldComment);
+                    newComment = String.Concat(Module1.FormatString("LinkAggregation {0}. ", nodeLA.Name), oldComment);
                 }
             }
             else if (bLA)
@@ -213,34 +213,34 @@ class NCH_Ethernet : NodeClassHelper
 
         byte nDHCP = (byte)(bDHCP == true ? 1 : 0);
         // When the DHCP queue takes the interface, static route handling stops here.
-        if (M.enqueueNodeDHCP(nodeEthernet, slInterfaceName, (nDHCP != 0)))
+        if (Module1.UpdateDHCPAddresses(nodeEthernet, slInterfaceName, (nDHCP != 0)))
             return;
 
         NodeClass ncIP4 = nodeEthernet.NS.Schemas.FindClassIgnoreCondition("IP4Address");
         if (ncIP4 == null)
             return;
 
-        Node nodeIntfListIP4 = M.findNodeNCH(nodeEthernet.NS);
+        Node nodeIntfListIP4 = Module1.FindMainRoutingTable(nodeEthernet.NS);
         if (nodeIntfListIP4 == null)
             return;
 
         byte nAutoSwitch = (byte)(bAutoSwitch==true?1:0);
-        M.udpateRouteEntryNCH(nAutoSwitch!=0, "SwitchRoute", 
+        Module1.UpdateDirectRoute(nAutoSwitch!=0, "SwitchRoute", 
             nodeIntfListIP4, nodeEthernet, nodeNetwork, nMetric, bAutoSwitch);
 
         // The interface network route is only made when the switch route is off, so the two never
         // both exist for one interface.
         byte nIntflNetwork = ((bAutoSwitch!=true && bAutoNet==true)?(byte)1:(byte)0);
-        M.udpateRouteEntryNCH(nIntflNetwork!=0, "Route", 
+        Module1.UpdateDirectRoute(nIntflNetwork!=0, "Route", 
             nodeIntfListIP4, nodeEthernet, nodeNetwork, nMetric, bAutoSwitch);
 
-        Node _nodeNetInNetlist = M.FindItemInNetListNS("all-nets", nodeEthernet.NS, ncIP4);
+        Node _nodeNetInNetlist = Module1.FindAddressNode("all-nets", nodeEthernet.NS, ncIP4);
         if (_nodeNetInNetlist == null)
             return;
         // The default route needs both the flag and a gateway; with no gateway any existing entry
         // is removed.
         byte nAutoDef = ((bAutoDef==true && nodeDef!=null)?(byte)1:(byte)0);
-        M.updateDefRouteEntryNCH(nAutoDef!=0, "Route", 
+        Module1.UpdateDefaultRoute(nAutoDef!=0, "Route", 
             nodeIntfListIP4, nodeEthernet, nodeDef, _nodeNetInNetlist, nMetric);
 
 
@@ -250,41 +250,41 @@ class NCH_Ethernet : NodeClassHelper
         if (ncIP6 == null)
             return;
 
-        Node _nodeNetIPv6InNetlist = M.FindItemInNetListNS("all-nets6", nodeEthernet.NS, ncIP6);
+        Node _nodeNetIPv6InNetlist = Module1.FindAddressNode("all-nets6", nodeEthernet.NS, ncIP6);
         if (_nodeNetIPv6InNetlist == null)
             return;
 
-        bool? _useIPv6 = (bool?)M.obj2Bool(nodeEthernet.GetValue("EnableIPv6"));
+        bool? _useIPv6 = (bool?)Module1.hw(nodeEthernet.GetValue("EnableIPv6"));
         if (_useIPv6 == null) return;
         // With IPv6 off, the IPv6 routes and router advertisement are removed, whatever their
         // other settings say.
         if (_useIPv6 != true)
         {
-            M.udpateRouteEntryNCH(false, "Route6", 
+            Module1.UpdateDirectRoute(false, "Route6", 
                     nodeIntfListIP4, nodeEthernet, null,
                     nMetric, null);
-            M.updateDefRouteEntryNCH(false, "Route6", 
+            Module1.UpdateDefaultRoute(false, "Route6", 
                 nodeIntfListIP4, nodeEthernet, null,
                 _nodeNetIPv6InNetlist, nMetric);
 
-            M.updateRouterAdvNode(false, nodeEthernet, null);
+            Module1.UpdateRouterAdvertisement(false, nodeEthernet, null);
             return;
         }
 
-        bool? _dhcp6enabled = (bool?)M.obj2Bool(nodeEthernet.GetValue("DHCPv6Enabled"));
+        bool? _dhcp6enabled = (bool?)Module1.hw(nodeEthernet.GetValue("DHCPv6Enabled"));
         if (_dhcp6enabled == null) return;
 
         byte _chhcp6 = (byte)((_dhcp6enabled==true)?1:0);
-        if (M.enqueueNodeDHCPv6(nodeEthernet, slInterfaceName, (_chhcp6 != 0)))
+        if (Module1.UpdateDHCPv6Addresses(nodeEthernet, slInterfaceName, (_chhcp6 != 0)))
             return;
 
         //// SLAAC + RA
         bool? _useAlla;
-        _useAlla = (bool?)M.obj2Bool(nodeEthernet.GetValue("AutoIPv6IP"));
+        _useAlla = (bool?)Module1.hw(nodeEthernet.GetValue("AutoIPv6IP"));
         if (_useAlla == null) return;
         
         bool? _useRA;
-        _useRA = (bool?)M.obj2Bool(nodeEthernet.GetValue("RouterDiscovery"));
+        _useRA = (bool?)Module1.hw(nodeEthernet.GetValue("RouterDiscovery"));
         if (_useRA == null) return;
 
         byte _ch_alla = (byte)((_useAlla==true)?1:0);
@@ -292,31 +292,31 @@ class NCH_Ethernet : NodeClassHelper
         _chhcp6 = (byte)((_dhcp6enabled==true)?1:0);
         // When the SLAAC and router discovery queue takes the interface, no static IPv6 routes are
         // written.
-        if (M.enqueueNodeAlla(nodeEthernet, slInterfaceName, (_chhcp6 != 0), (_ch_ra != 0), (_ch_alla != 0)))
+        if (Module1.UpdateIPv6AutoAddresses(nodeEthernet, slInterfaceName, (_chhcp6 != 0), (_ch_ra != 0), (_ch_alla != 0)))
             return;
 
-        Node _nodeIPv6 = M.obj2Node(nodeEthernet.GetValue("IPv6Network"));
+        Node _nodeIPv6 = Module1.AsNode(nodeEthernet.GetValue("IPv6Network"));
         if (_nodeIPv6 == null)
             return;
         
-        Node _nodedefIPv6 = M.obj2Node(nodeEthernet.GetValue("IPv6DefaultGateway"));
+        Node _nodedefIPv6 = Module1.AsNode(nodeEthernet.GetValue("IPv6DefaultGateway"));
         
         // Unlike IPv4, the IPv6 network route ignores the switch-route setting.
         byte _nwIPv6_autosw_updateroute = (byte)((bAutoNet==true)?1:0);
-        M.udpateRouteEntryNCH(_nwIPv6_autosw_updateroute != 0, "Route6",
+        Module1.UpdateDirectRoute(_nwIPv6_autosw_updateroute != 0, "Route6",
             nodeIntfListIP4, nodeEthernet, _nodeIPv6, nMetric, null);
 
         byte  _nAuotSwIPv6Route = ((bAutoDef==true && _nodedefIPv6!=null)?(byte)1:(byte)0);
-        M.updateDefRouteEntryNCH(_nAuotSwIPv6Route != 0, "Route6",
+        Module1.UpdateDefaultRoute(_nAuotSwIPv6Route != 0, "Route6",
             nodeIntfListIP4, nodeEthernet, _nodedefIPv6, _nodeNetIPv6InNetlist, nMetric);
 
         bool? _useRouteAdvertisement;
-        _useRouteAdvertisement = (bool?)M.obj2Bool(nodeEthernet.GetValue("EnableRouterAdvertisement"));
+        _useRouteAdvertisement = (bool?)Module1.hw(nodeEthernet.GetValue("EnableRouterAdvertisement"));
         if (_useRouteAdvertisement == null) return;
         
         byte _useRouteAdvertisement_bool = (byte)((_useRouteAdvertisement==true)?1:0);
 
-        M.updateRouterAdvNode(_useRouteAdvertisement_bool != 0, nodeEthernet, _nodeIPv6);
+        Module1.UpdateRouterAdvertisement(_useRouteAdvertisement_bool != 0, nodeEthernet, _nodeIPv6);
     }
 
     /// <summary>

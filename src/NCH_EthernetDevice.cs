@@ -17,7 +17,7 @@ class NCH_EthernetDevice : NodeClassHelper
 
 	public override void PostEndEdit(Node nodeEthernetDevice)
 	{
-		shCommon3.MultiLink.CleanupInvalidMlinks(nodeEthernetDevice);
+		Module1.UpdateHAEthernetDevice(nodeEthernetDevice);
 
 		// NOTE: In case of IXP 4XX Hardware platform, the media type and duplex are
 		// always Auto. We will enforce this by always resetting these values to Auto and

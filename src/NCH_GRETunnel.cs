@@ -17,25 +17,25 @@ class NCH_GRETunnel : NodeClassHelper
 	
 	public override void PostEndEdit(Node nodeGRETunnel)
 	{
-		if(!M.isMasterFwNodeIgnoreHA(nodeGRETunnel)) return;
+		if(!Module1.ShouldLookupReferences(nodeGRETunnel)) return;
 		
-		M.enqueueNodeNCH(nodeGRETunnel);
-		Node nodeNetwork = M.obj2Node(nodeGRETunnel.GetValue("Network"));
+		Module1.RenumberSNMPIndexes(nodeGRETunnel);
+		Node nodeNetwork = Module1.AsNode(nodeGRETunnel.GetValue("Network"));
 		if(nodeNetwork == null) return;
 		
-		Int64? nMetric = M.alIsAlright(nodeGRETunnel.GetValue("Metric"));
+		Int64? nMetric = (int?)Module1.hl(nodeGRETunnel.GetValue("Metric"));
 		if(nMetric == null) return;
 		
-		bool? bAutoNet = (bool?)M.obj2Bool(nodeGRETunnel.GetValue("AutoInterfaceNetworkRoute"));
+		bool? bAutoNet = (bool?)Module1.hw(nodeGRETunnel.GetValue("AutoInterfaceNetworkRoute"));
 		if(bAutoNet == null) return;
 			
-		Node nodeIntfList = M.findNodeNCH(nodeGRETunnel.NS);
+		Node nodeIntfList = Module1.FindMainRoutingTable(nodeGRETunnel.NS);
 		if(nodeIntfList == null) return;
 		
 		// With the flag off, any existing automatic route for the tunnel is removed rather than
 		// left behind.
 		byte r = (bAutoNet == true) ? (byte)1 : (byte)0;
-		M.udpateRouteEntryNCH(r!=0, 
+		Module1.UpdateDirectRoute(r!=0, 
 			"Route", 
 			nodeIntfList, nodeGRETunnel, nodeNetwork, nMetric, null);
 	}

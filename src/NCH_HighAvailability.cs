@@ -283,7 +283,7 @@ class NCH_HighAvailability : NodeClassHelper
 						}
 						m_dwPreviousNodeID = dwNodeId;
 
-						NHACommon.FixLogicalNames(nodeHA);
+						Module1.UpdateHADeviceSettings(nodeHA);
 					}
 				}
 			}

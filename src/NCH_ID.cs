@@ -17,11 +17,11 @@ class NCH_ID : NodeClassHelper
 	[return: MarshalAs(UnmanagedType.U1)]
 	public override bool Validate(Node node)
 	{
-		string strType = NodeUtil.AsString(node.GetValue("Type"));
+		string strType = Module1.AsString(node.GetValue("Type"));
 		// The comparison is case-sensitive, so only the exact "E-Mail" requires an address.
 		if (string.Compare(strType, "E-Mail", false) == 0)
 		{
-			string strAddress = NodeUtil.AsString(node.GetValue("EMailAddress"));
+			string strAddress = Module1.AsString(node.GetValue("EMailAddress"));
 			if (strAddress == null)
 			{
 				Error err = null;

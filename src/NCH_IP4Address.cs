@@ -38,7 +38,7 @@ class NCH_IP4Address : NodeClassHelper
 
 		for (int i = 0; i < aReferrers.Count; i++)
 		{
-			NodeProperty prop = NodeUtil.AsNodeProperty(aReferrers[i]);
+			NodeProperty prop = Module1.AsNodeProperty(aReferrers[i]);
 
 			if (prop == null)
 				continue;
@@ -48,7 +48,7 @@ class NCH_IP4Address : NodeClassHelper
 
 			if (strContainingNodeClass.Equals("Ethernet"))
 			{
-				System.ValueType bDHCPEnabled = NodeUtil.AsBoolean(refNode.GetValue("DHCPEnabled"));
+				System.ValueType bDHCPEnabled = Module1.hw(refNode.GetValue("DHCPEnabled"));
 
 				// An Ethernet referrer with an unreadable DHCPEnabled value stops the scan and
 				// returns 0.

@@ -17,24 +17,24 @@ class NCH_IP6in4Tunnel : NodeClassHelper
 	
 	public override void PostEndEdit(Node node6in4Tunnel)
 	{
-		if(!M.isMasterFwNodeIgnoreHA(node6in4Tunnel)) return;
-		M.enqueueNodeNCH(node6in4Tunnel);
-		Node nodeNetwork = M.obj2Node(node6in4Tunnel.GetValue("Network"));
+		if(!Module1.ShouldLookupReferences(node6in4Tunnel)) return;
+		Module1.RenumberSNMPIndexes(node6in4Tunnel);
+		Node nodeNetwork = Module1.AsNode(node6in4Tunnel.GetValue("Network"));
 		
 		if(nodeNetwork == null) return;
 		
-		Int64? nMetric = M.alIsAlright(node6in4Tunnel.GetValue("Metric"));
+		Int64? nMetric = (int?)Module1.hl(node6in4Tunnel.GetValue("Metric"));
 		if(nMetric == null) return;
 			
-		bool? bAutoNet = (bool?)M.obj2Bool(node6in4Tunnel.GetValue("AutoInterfaceNetworkRoute"));
+		bool? bAutoNet = (bool?)Module1.hw(node6in4Tunnel.GetValue("AutoInterfaceNetworkRoute"));
 		if(bAutoNet == null) return;
 		
-		Node nodeIntfList = M.findNodeNCH(node6in4Tunnel.NS);
+		Node nodeIntfList = Module1.FindMainRoutingTable(node6in4Tunnel.NS);
 		if(nodeIntfList == null) return;
 		
 		// The route goes into the IPv6 table, since the tunnel carries IPv6 over IPv4.
 		byte a = (bAutoNet == true) ? (byte)1 : (byte)0;
-		M.udpateRouteEntryNCH(a!=0,
+		Module1.UpdateDirectRoute(a!=0,
 			"Route6", 
 			nodeIntfList, node6in4Tunnel, nodeNetwork, nMetric, null);
 	}

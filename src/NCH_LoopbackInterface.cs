@@ -16,28 +16,28 @@ class NCH_LoopbackInterface : NodeClassHelper
 	
 	public override void PostEndEdit(Node nodeLoopBack)
 	{
-		if(!M.isMasterFwNodeIgnoreHA(nodeLoopBack)) return;
+		if(!Module1.ShouldLookupReferences(nodeLoopBack)) return;
 		
-		M.enqueueNodeNCH(nodeLoopBack);
+		Module1.RenumberSNMPIndexes(nodeLoopBack);
 		
-		Node nodeNetwork = M.obj2Node(nodeLoopBack.GetValue("Network"));
+		Node nodeNetwork = Module1.AsNode(nodeLoopBack.GetValue("Network"));
 		if(nodeNetwork == null) return;
 		
-		Int64? nMetric = M.alIsAlright(nodeLoopBack.GetValue("Metric"));
+		Int64? nMetric = (int?)Module1.hl(nodeLoopBack.GetValue("Metric"));
 		if(nMetric == null) return;
 
-		bool? bAutoNet = (bool?)M.obj2Bool(nodeLoopBack.GetValue("AutoInterfaceNetworkRoute"));
+		bool? bAutoNet = (bool?)Module1.hw(nodeLoopBack.GetValue("AutoInterfaceNetworkRoute"));
 		if(bAutoNet == null) return;
 		
-		Node nodeIntfList = M.findNodeNCH(nodeLoopBack.NS);
+		Node nodeIntfList = Module1.FindMainRoutingTable(nodeLoopBack.NS);
 		if(nodeIntfList == null) return;
 
 		byte s = (bAutoNet == true) ? (byte)1 : (byte)0;
-		M.udpateRouteEntryNCH(s!=0, "Route", 
+		Module1.UpdateDirectRoute(s!=0, "Route", 
 			nodeIntfList, nodeLoopBack, nodeNetwork, nMetric, null);
 
 		////////
-		bool? _useIPv6 = (bool?)M.obj2Bool(nodeLoopBack.GetValue("EnableIPv6"));
+		bool? _useIPv6 = (bool?)Module1.hw(nodeLoopBack.GetValue("EnableIPv6"));
 		if(_useIPv6 == null) return;
 		
 		if(_useIPv6 != true)
@@ -50,16 +50,16 @@ class NCH_LoopbackInterface : NodeClassHelper
 
 			// Any value other than "All" means the loopback belongs to one chosen routing table,
 			// which must then be set or nothing is removed.
-			string _loopRouteTab = M.obj2String(nodeLoopBack.GetValue("MemberOfRoutingTable"));
+			string _loopRouteTab = Module1.AsString(nodeLoopBack.GetValue("MemberOfRoutingTable"));
 			if(_loopRouteTab != null)
 				if(string.Compare(_loopRouteTab, "All", true) != 0)
 				{
-					_routeTableNode = M.obj2Node(nodeLoopBack.GetValue("RoutingTable"));
+					_routeTableNode = Module1.AsNode(nodeLoopBack.GetValue("RoutingTable"));
 					if(_routeTableNode == null) return;
 				}
 			
 			// Removes the IPv6 direct route from that table when IPv6 is off.
-			M.updateRouteEntryExNCH(false, _memoRouteTable, 
+			Module1.ij(false, _memoRouteTable, 
 				_routeTableNode, nodeLoopBack, null,
 				_settedDefNode, nMetric, "DirectRoute", nodeLoopBack, 
 				_useInterface, null, _updateProp);
@@ -67,12 +67,12 @@ class NCH_LoopbackInterface : NodeClassHelper
 			return;
 		}
 		
-		Node nodeNetLBv6 = M.obj2Node(nodeLoopBack.GetValue("IPv6Network"));
+		Node nodeNetLBv6 = Module1.AsNode(nodeLoopBack.GetValue("IPv6Network"));
 		// With IPv6 on, a route is always added when an IPv6 network is set, without any
 		// auto-route flag.
 		if(nodeNetLBv6 != null) 
 		{
-		M.udpateRouteEntryNCH(true, "Route6", 
+		Module1.UpdateDirectRoute(true, "Route6", 
 			nodeIntfList, nodeLoopBack, nodeNetLBv6, nMetric, null);
 		}
 	}	

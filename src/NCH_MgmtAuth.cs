@@ -17,7 +17,7 @@ class NCH_MgmtAuth : NodeClassHelper
 		Error error;
 		NodeProperty admin, audit;
 		
-		string AuthSrc = M.obj2String(node.GetValue("AuthSource"));
+		string AuthSrc = Module1.AsString(node.GetValue("AuthSource"));
 		// Group lists are only required when logins are checked against RADIUS.
 		if(AuthSrc != null)
 			if(string.Compare(AuthSrc, "RADIUS", true) == 0)
@@ -42,7 +42,7 @@ class NCH_MgmtAuth : NodeClassHelper
 		// A missing property does not count as empty, so an absent group field never fails
 		// validation.
 		if(npGroups == null) return false;
-		string sGroups = M.obj2String(npGroups.GetValue());
+		string sGroups = Module1.AsString(npGroups.GetValue());
 		if(sGroups == null) return true;
 		sGroups = sGroups.Trim();
 		return (sGroups.Length == 0);

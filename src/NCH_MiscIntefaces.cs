@@ -21,7 +21,7 @@ class NCH_MiscIntefaces : NodeClassHelper
 	public override void PostEndEdit(Node nodeIface)
 	{
 		// Only the master firewall node queues the change.
-		if(!M.isMasterFwNodeIgnoreHA(nodeIface)) return;
-		M.enqueueNodeNCH(nodeIface);
+		if(!Module1.ShouldLookupReferences(nodeIface)) return;
+		Module1.RenumberSNMPIndexes(nodeIface);
 	}
 }

@@ -16,7 +16,7 @@ class NCH_VLAN : NodeClassHelper
 
     public override bool Validate(Node node)
 	{
-		return M.alwaysValidate(node);
+		return base.Validate(node);
 	}
 
 	/// <summary>
@@ -25,57 +25,57 @@ class NCH_VLAN : NodeClassHelper
 	/// </summary>
 	public override void PostEndEdit(Node nodeVLAN)
 	{
-		if(!M.isMasterFwNodeIgnoreHA(nodeVLAN)) return;
-		M.enqueueNodeNCH(nodeVLAN);
+		if(!Module1.ShouldLookupReferences(nodeVLAN)) return;
+		Module1.RenumberSNMPIndexes(nodeVLAN);
 			
-		string slName = M.obj2String(nodeVLAN.GetValue("Name"));
+		string slName = Module1.AsString(nodeVLAN.GetValue("Name"));
 		if(slName == null) return;
 		
-		bool? bDHCP = (bool?)M.obj2Bool(nodeVLAN.GetValue("DHCPEnabled"));
+		bool? bDHCP = (bool?)Module1.hw(nodeVLAN.GetValue("DHCPEnabled"));
 		if(bDHCP == null) return;
 		byte r;
 		if(true == bDHCP) r = 1;
 		else r = 0;
-		if(M.enqueueNodeDHCP(nodeVLAN, slName, (r != 0))) return;
+		if(Module1.UpdateDHCPAddresses(nodeVLAN, slName, (r != 0))) return;
 		
-		Node nodeNetwork = M.obj2Node(nodeVLAN.GetValue("Network"));
+		Node nodeNetwork = Module1.AsNode(nodeVLAN.GetValue("Network"));
 			
 		if(nodeNetwork == null) return;
 		
-		Int64? nMetric = M.alIsAlright(nodeVLAN.GetValue("Metric"));
+		Int64? nMetric = (int?)Module1.hl(nodeVLAN.GetValue("Metric"));
 		if(nMetric == null) return;
 		
-		bool? bAutoSwitch = (bool?)M.obj2Bool(nodeVLAN.GetValue("AutoSwitchRoute"));
+		bool? bAutoSwitch = (bool?)Module1.hw(nodeVLAN.GetValue("AutoSwitchRoute"));
 		if(bAutoSwitch == null) return;
 
-		bool? bAutoNet = (bool?)M.obj2Bool(nodeVLAN.GetValue("AutoInterfaceNetworkRoute"));
+		bool? bAutoNet = (bool?)Module1.hw(nodeVLAN.GetValue("AutoInterfaceNetworkRoute"));
 		if(bAutoNet == null) return;
 			
-		bool? bAutoDef = (bool?)M.obj2Bool(nodeVLAN.GetValue("AutoDefaultGatewayRoute"));
+		bool? bAutoDef = (bool?)Module1.hw(nodeVLAN.GetValue("AutoDefaultGatewayRoute"));
 		if(bAutoDef == null) return;
 
-		Node nodeDef = M.obj2Node(nodeVLAN.GetValue("DefaultGateway"));
+		Node nodeDef = Module1.AsNode(nodeVLAN.GetValue("DefaultGateway"));
 		
-		Node nodeIntfList = M.findNodeNCH(nodeVLAN.NS);
+		Node nodeIntfList = Module1.FindMainRoutingTable(nodeVLAN.NS);
 		if(nodeIntfList == null) return;
 		
 		byte s = (byte)(bAutoSwitch == true?1:0);
-		M.udpateRouteEntryNCH(s != 0, "SwitchRoute", nodeIntfList, nodeVLAN, nodeNetwork,  nMetric, bAutoSwitch);
+		Module1.UpdateDirectRoute(s != 0, "SwitchRoute", nodeIntfList, nodeVLAN, nodeNetwork,  nMetric, bAutoSwitch);
 
 		// The interface network route is only made while the switch route is off, so both are
 		// never present.
 		bool t = bAutoSwitch != true && bAutoNet == true;
 		if(t == true) s = 1;
 		else s = 0;
-		M.udpateRouteEntryNCH(s != 0, "Route", nodeIntfList, nodeVLAN, nodeNetwork,  nMetric, bAutoSwitch);
+		Module1.UpdateDirectRoute(s != 0, "Route", nodeIntfList, nodeVLAN, nodeNetwork,  nMetric, bAutoSwitch);
 
 		// Unlike Ethernet, the all-nets lookup here passes no address class.
-		Node _nodeNetInNetlist = M.FindItemInNetListNS("all-nets", nodeVLAN.NS, null);
+		Node _nodeNetInNetlist = Module1.FindAddressNode("all-nets", nodeVLAN.NS, null);
 		if(_nodeNetInNetlist == null) return;
 
 		if(bAutoDef == true && nodeDef != null) s = 1;
 		else s = 0;
-		M.updateDefRouteEntryNCH(s != 0, "Route", 
+		Module1.UpdateDefaultRoute(s != 0, "Route", 
 			nodeIntfList, nodeVLAN,  nodeDef,
 			_nodeNetInNetlist, nMetric);
 
@@ -85,68 +85,68 @@ class NCH_VLAN : NodeClassHelper
 		NodeClass ncIP6 = nodeVLAN.NS.Schemas.FindClassIgnoreCondition("IP6Address");
 		if(ncIP6 == null) return;
 
-		Node _nodeNetIPv6InNetlist = M.FindItemInNetListNS("all-nets6", nodeVLAN.NS, ncIP6);
+		Node _nodeNetIPv6InNetlist = Module1.FindAddressNode("all-nets6", nodeVLAN.NS, ncIP6);
 		if(_nodeNetIPv6InNetlist == null) return;
 
-		bool? bUseIPv6 = (bool?)M.obj2Bool(nodeVLAN.GetValue("EnableIPv6"));
+		bool? bUseIPv6 = (bool?)Module1.hw(nodeVLAN.GetValue("EnableIPv6"));
 		if(bUseIPv6 == null) return;
 
 		// Disabling IPv6 removes IPv6 routes and router advertisement.
 		if(bUseIPv6 != true)
 		{
-			M.udpateRouteEntryNCH(false, "Route6", 
+			Module1.UpdateDirectRoute(false, "Route6", 
 					nodeIntfList, nodeVLAN, null,
 					nMetric, null);
-			M.updateDefRouteEntryNCH(false, "Route6", 
+			Module1.UpdateDefaultRoute(false, "Route6", 
 				nodeIntfList, nodeVLAN, null,
 				_nodeNetIPv6InNetlist, nMetric);
 		
-			M.updateRouterAdvNode(false, nodeVLAN, null);
+			Module1.UpdateRouterAdvertisement(false, nodeVLAN, null);
 			return;
 		}
 		
-		bool? _dhcp6enabled = (bool?)M.obj2Bool(nodeVLAN.GetValue("DHCPv6Enabled"));
+		bool? _dhcp6enabled = (bool?)Module1.hw(nodeVLAN.GetValue("DHCPv6Enabled"));
 		if(_dhcp6enabled == null) return;
 
 		byte _chhcp6 = (byte)((_dhcp6enabled==true)?1:0);
-		if(M.enqueueNodeDHCPv6(nodeVLAN, slName, (_chhcp6 != 0)))
+		if(Module1.UpdateDHCPv6Addresses(nodeVLAN, slName, (_chhcp6 != 0)))
 			return;
 
 		bool? _useAlla;
-		_useAlla = (bool?)M.obj2Bool(nodeVLAN.GetValue("AutoIPv6IP"));
+		_useAlla = (bool?)Module1.hw(nodeVLAN.GetValue("AutoIPv6IP"));
 		if(_useAlla == null) return;
 
 		bool? _useRA;
-		_useRA = (bool?)M.obj2Bool(nodeVLAN.GetValue("RouterDiscovery"));
+		_useRA = (bool?)Module1.hw(nodeVLAN.GetValue("RouterDiscovery"));
 		if(_useRA == null) return;
 		
 		byte _ch_alla = (byte)((_useAlla==true)?1:0);
 		byte _ch_ra = (byte)((_useRA==true)?1:0);
 		_chhcp6 = (byte)((_dhcp6enabled==true)?1:0);
-		if(M.enqueueNodeAlla(nodeVLAN, slName, (_chhcp6 != 0), (_ch_ra != 0), (_ch_alla != 0)))
+		if(Module1.UpdateIPv6AutoAddresses(nodeVLAN, slName, (_chhcp6 != 0), (_ch_ra != 0), (_ch_alla != 0)))
 			return;
 
-		Node _nodeIPv6 = M.obj2Node(nodeVLAN.GetValue("IPv6Network"));
+		Node _nodeIPv6 = Module1.AsNode(nodeVLAN.GetValue("IPv6Network"));
 		if(_nodeIPv6 == null) return;
 
-		Node _nodedefIPv6 = M.obj2Node(nodeVLAN.GetValue("IPv6DefaultGateway"));
+		Node _nodedefIPv6 = Module1.AsNode(nodeVLAN.GetValue("IPv6DefaultGateway"));
 
 		byte _nwIPv6_autosw_updateroute = (byte)((bAutoNet==true)?1:0);
 		// The IPv6 network route depends only on the auto network flag.
-		M.udpateRouteEntryNCH(_nwIPv6_autosw_updateroute!=0, "Route6",
+		Module1.UpdateDirectRoute(_nwIPv6_autosw_updateroute!=0, "Route6",
 			nodeIntfList, nodeVLAN, _nodeIPv6, nMetric, bAutoSwitch);
 
 		byte _nAuotSwIPv6Route = ((bAutoDef==true && _nodedefIPv6!=null)?(byte)1:(byte)0);
-		M.updateDefRouteEntryNCH(_nAuotSwIPv6Route!=0, "Route6",
+		Module1.UpdateDefaultRoute(_nAuotSwIPv6Route!=0, "Route6",
 			nodeIntfList, nodeVLAN, _nodedefIPv6, _nodeNetIPv6InNetlist, nMetric);
 
 		bool? _useRouteAdvertisement;
-		_useRouteAdvertisement = (bool?)M.obj2Bool(nodeVLAN.GetValue("EnableRouterAdvertisement"));
+		_useRouteAdvertisement = (bool?)Module1.hw(nodeVLAN.GetValue("EnableRouterAdvertisement"));
 		if(_useRouteAdvertisement == null) return;
 		
 		byte _useRouteAdvertisement_bool = (byte)((_useRouteAdvertisement==true)?1:0);
 
-		M.updateRouterAdvNode(_useRouteAdvertisement_bool != 0, nodeVLAN, _nodeIPv6);
+		Module1.UpdateRouterAdvertisement(_useRouteAdvertisement_bool != 0, nodeVLAN, _nodeIPv6);
 	}
 	
 }

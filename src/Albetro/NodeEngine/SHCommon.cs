@@ -40,7 +40,7 @@ namespace Albetro.NodeEngine
 					return null;
 				}
 
-				string strMod = NodeUtil.AsString(collArgs[0]);
+				string strMod = Module1.AsString(collArgs[0]);
 				if (strMod == null)
 				{
 					err = Err.BadParameterType(strFuncName, 1, "String");
@@ -129,7 +129,7 @@ namespace Albetro.NodeEngine
 
 				// A null from the conversion means the argument is not an integer; it is reported
 				// as a type error, not as a failed condition.
-				System.ValueType vtParamsBits = NodeUtil.AsInt32(collArgs[0]);
+				System.ValueType vtParamsBits = Module1.hl(collArgs[0]);
 
 				if (vtParamsBits == null)
 				{
@@ -150,20 +150,20 @@ namespace Albetro.NodeEngine
 				// Only PSK nodes are measured; every other class passes the check.
 				if (nc.Name.Equals("PSK"))
 				{
-					string strType = NodeUtil.AsString(node.GetValue("Type"));
+					string strType = Module1.AsString(node.GetValue("Type"));
 
-					if (!NodeUtil.IsNull(strType))
+					if (!Module1.IsNullValue(strType))
 					{
 						if (strType.Equals("ASCII"))
 						{
-							if (NodeUtil.AsString(node.GetValue("PSKAscii")).Length >= iMinLen)
+							if (Module1.AsString(node.GetValue("PSKAscii")).Length >= iMinLen)
 								return true;
 						}
 						else if (strType.Equals("HEX"))
 						{
 							// A hex key needs two characters per byte, so 16 bytes requires at
 							// least 32 hex characters.
-							if (NodeUtil.AsString(node.GetValue("PSKHex")).Length >= iMinLen << 1)
+							if (Module1.AsString(node.GetValue("PSKHex")).Length >= iMinLen << 1)
 								return true;
 						}
 
@@ -186,7 +186,7 @@ namespace Albetro.NodeEngine
 				if (bValidateOnly)
 					return true;
 
-				System.ValueType vtParamsBits = NodeUtil.AsInt32(collArgs[0]);
+				System.ValueType vtParamsBits = Module1.hl(collArgs[0]);
 
 				if (vtParamsBits == null)
 				{
@@ -204,20 +204,20 @@ namespace Albetro.NodeEngine
 
 				if (nc.Name.Equals("PSK"))
 				{
-					string strType = NodeUtil.AsString(node.GetValue("Type"));
+					string strType = Module1.AsString(node.GetValue("Type"));
 
-					if (!NodeUtil.IsNull(strType))
+					if (!Module1.IsNullValue(strType))
 					{
 						if (strType.Equals("ASCII"))
 						{
-							if (NodeUtil.AsString(node.GetValue("PSKAscii")).Length <= iMaxLen)
+							if (Module1.AsString(node.GetValue("PSKAscii")).Length <= iMaxLen)
 								return true;
 						}
 						else if (strType.Equals("HEX"))
 						{
 							// Hex length is compared against twice the byte limit, e.g. 32 bytes
 							// allows up to 64 characters.
-							if (NodeUtil.AsString(node.GetValue("PSKHex")).Length <= iMaxLen << 1)
+							if (Module1.AsString(node.GetValue("PSKHex")).Length <= iMaxLen << 1)
 								return true;
 						}
 
@@ -239,7 +239,7 @@ namespace Albetro.NodeEngine
 				if (bValidateOnly)
 					return true;
 
-				strProto = NodeUtil.AsString(collArgs[0]);
+				strProto = Module1.AsString(collArgs[0]);
 				if (strProto == null)
 				{
 					err = Err.BadParameterType(strFuncName, 1, "String");
@@ -248,12 +248,12 @@ namespace Albetro.NodeEngine
 
 				// A missing node or an empty Service value counts as compatible, so the condition
 				// only restricts once a service is chosen.
-				if (NodeUtil.IsNull(node))
+				if (Module1.IsNullValue(node))
 					return true;
 
 				oRes = node.GetValue("Service");
 
-				if (NodeUtil.IsNull(oRes))
+				if (Module1.IsNullValue(oRes))
 					return true;
 
 				if (oRes != null)
@@ -262,21 +262,21 @@ namespace Albetro.NodeEngine
 					// direct node reference.
 					if (typeof(string).IsInstanceOfType(oRes) || oRes.GetType().IsSubclassOf(typeof(string)))
 					{
-						if (NodeUtil.IsNull(ns))
+						if (Module1.IsNullValue(ns))
 							return true;
 
 						Node nodeSrvClass = ns.FindNodeByPath("Service", oRes.ToString());
 
-						if (NodeUtil.IsNull(nodeSrvClass))
+						if (Module1.IsNullValue(nodeSrvClass))
 							return true;
 
 						return IsOptionAvailableForService(nodeSrvClass, strProto);
 					}
 					else if (typeof(Node).IsInstanceOfType(oRes) || oRes.GetType().IsSubclassOf(typeof(Node)))
 					{
-						Node nodeService = NodeUtil.AsNode(oRes);
+						Node nodeService = Module1.AsNode(oRes);
 
-						if (NodeUtil.IsNull(nodeService))
+						if (Module1.IsNullValue(nodeService))
 							return true;
 
 						return IsOptionAvailableForService(nodeService, strProto);
@@ -527,16 +527,16 @@ namespace Albetro.NodeEngine
 				if ((flag & AddressNodeType.UserAuth) != 0)
 					return false;
 
-				return NodeUtil.TestIP6AddressType(node, flag & ~AddressNodeType.IPv6);
+				return Module1.IsIP6AddressOfType(node, flag & ~AddressNodeType.IPv6);
 			}
 
 			if (string.Compare(ncBase.Name, "IP4Address", true) == 0)
 			{
 				// A user-auth IPv4 address matches only when the request includes UserAuth.
-				if ((flag & AddressNodeType.UserAuth) == 0 && NodeUtil.IsUserAuthAddress(node))
+				if ((flag & AddressNodeType.UserAuth) == 0 && Module1.HasUserAuthentication(node))
 					return false;
 
-				return NodeUtil.TestIP4AddressType(node, flag & ~AddressNodeType.IPv6);
+				return Module1.IsIP4AddressOfType(node, flag & ~AddressNodeType.IPv6);
 			}
 
 			if (string.Compare(ncBase.Name, "IP4HAAddress", true) == 0)
@@ -558,14 +558,14 @@ namespace Albetro.NodeEngine
 				if (oPrim == null)
 					return false;
 
-				Node nodePrim = NodeUtil.AsNode(oPrim);
+				Node nodePrim = Module1.AsNode(oPrim);
 
 				if (nodePrim == null)
 					return false;
 
 				flag &= ~AddressNodeType.IPv6;
 
-				if (!NodeUtil.TestIP4AddressType(nodePrim, flag))
+				if (!Module1.IsIP4AddressOfType(nodePrim, flag))
 					return false;
 
 				// Use active value
@@ -574,12 +574,12 @@ namespace Albetro.NodeEngine
 				if (oSec == null)
 					return false;
 
-				Node nodeSec = NodeUtil.AsNode(oSec);
+				Node nodeSec = Module1.AsNode(oSec);
 
 				if (nodeSec == null)
 					return false;
 
-				return NodeUtil.TestIP4AddressType(nodeSec, flag);
+				return Module1.IsIP4AddressOfType(nodeSec, flag);
 			}
 
 			if (string.Compare(ncBase.Name, "IP6HAAddress", true) == 0)
@@ -600,14 +600,14 @@ namespace Albetro.NodeEngine
 
 				for (int i = 0; i < iNumAddresses; i++)
 				{
-					Node anAddress = NodeUtil.AsNode(pAddresses[i]);
+					Node anAddress = Module1.AsNode(pAddresses[i]);
 
 					// Entries that are not nodes are skipped, but a null entry still goes to the
 					// IPv6 test. A single mismatch fails the whole set.
 					if (anAddress == null && pAddresses[i] != null)
 						continue;
 
-					if (!NodeUtil.TestIP6AddressType(anAddress, flag))
+					if (!Module1.IsIP6AddressOfType(anAddress, flag))
 						return false;
 				}
 
@@ -618,7 +618,7 @@ namespace Albetro.NodeEngine
 				string.Compare(ncBase.Name, "IP6Group", true) == 0)
 			{
 				// A fresh list is passed on each call, so group tracking always starts empty.
-				return NodeUtil.TestGroupAddressType(node, flag, new ArrayList());
+				return Module1.IsGroupOfType(node, flag, new ArrayList());
 			}
 
 			if (string.Compare(ncBase.Name, "FQDNAddress", true) == 0 ||
@@ -651,10 +651,10 @@ namespace Albetro.NodeEngine
 		{
 			string strProtocol;
 
-			if (NodeUtil.IsNull(nodeService))
+			if (Module1.IsNullValue(nodeService))
 				return false;
 
-			if (NodeUtil.IsNull(strOption))
+			if (Module1.IsNullValue(strOption))
 				return false;
 
 			string strName = nodeService.Class.Name;
@@ -672,7 +672,7 @@ namespace Albetro.NodeEngine
 
 			System.Object oProto = nodeService.GetValue("Protocol");
 
-			if (NodeUtil.IsNull(oProto))
+			if (Module1.IsNullValue(oProto))
 				return false;
 			if ((oProto == null))
 				return false;
@@ -789,6 +789,21 @@ namespace Albetro.NodeEngine
 			// Ok and any unlisted value give an empty message.
 			return "";
 		}
+
+		/// <summary>
+		/// A weak password fails with the reason on the Password property.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		public static bool ValidateStrongPassword(Node node)
+		{
+			NodeProperty npPassword = node.GetProperty("Password");
+			PasswordErrorType pwErr = isStrongPassword(Module1.AsString(npPassword.GetValue()) ?? String.Empty, node.Name);
+			if (pwErr == PasswordErrorType.Ok)
+				return true;
+
+			npPassword.LastError = Err.Custom(GetPasswordErrorString(pwErr));
+			return false;
+		}
 	}
 
 	public class HA
@@ -800,6 +815,54 @@ namespace Albetro.NodeEngine
 		public static Node GetHighAvailNode(NodeSet ns)
 		{
 			return ns.FindNodeByPath("HighAvailability");
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		public static bool HighAvailEnabled(NodeSet ns)
+		{
+			return HighAvailEnabled(ns, NodeVersion.High);
+		}
+
+		/// <summary>
+		/// The HighAvailability node exists, is not disabled, and is enabled at that version.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		public static bool HighAvailEnabled(NodeSet ns, NodeVersion version)
+		{
+			Node nodeHA = GetHighAvailNode(ns);
+			if (nodeHA == null || nodeHA.IsDisabled())
+				return false;
+
+			return true.Equals(nodeHA.GetValue("Enabled", version, 0));
+		}
+
+		public static uint GetHighAvailNodeID(NodeSet ns)
+		{
+			return GetHighAvailNodeID(ns, NodeVersion.High);
+		}
+
+		/// <summary>
+		/// The cluster node ID while high availability is enabled, else 0.
+		/// </summary>
+		public static uint GetHighAvailNodeID(NodeSet ns, NodeVersion version)
+		{
+			if (!HighAvailEnabled(ns, version))
+				return 0;
+
+			ValueType vtNodeID = Module1.hl(GetHighAvailNode(ns).GetValue("NodeID", version, 0));
+			if (vtNodeID == null)
+				return 0;
+
+			return (uint)(int)vtNodeID;
+		}
+
+		/// <summary>
+		/// A value that holds no device node leaves the role to its HA partner's device.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		public static bool IsHaPreferred(object value)
+		{
+			return !(value is Node);
 		}
 	}
 }

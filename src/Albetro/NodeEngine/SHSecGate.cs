@@ -125,6 +125,12 @@ namespace Albetro.NodeEngine
 				return new NCH_MiscIntefaces();
 			} else if (NCH_MgmtAuth.AppliesTo(nc)) {
 				return new NCH_MgmtAuth();
+			} else if (NCH_DHCPClient.AppliesTo(nc)) {
+				return new NCH_DHCPClient();
+			} else if (NCH_Interface.AppliesTo(nc)) {
+				return new NCH_Interface();
+			} else if (NCH_Device.AppliesTo(nc)) {
+				return new NCH_Device();
 			}
 			return null;
 		}

@@ -1,0 +1,10 @@
+namespace Albetro.NodeEngine
+{
+	public enum PasswordErrorType
+	{
+		Ok,
+		TooShort,
+		ContainsUserName,
+		NotRequiredCategories
+	}
+}
