@@ -43,10 +43,10 @@ namespace Albetro.NodeEngine
 						throw new InvalidDataException("Unknown base class " + strBase);
 				}
 				else
-					nc.AddProperty(new NodeClassProperty(nc, "Name", "String", null, 1, false));
+					nc.AddProperty(new NodeClassProperty("Name", "String", null, 1, false));
 				foreach (XElement xProp in xClass.Elements("Property"))
 				{
-					nc.AddProperty(new NodeClassProperty(nc, (string)xProp.Attribute("Name"),
+					nc.AddProperty(new NodeClassProperty((string)xProp.Attribute("Name"),
 						(string)xProp.Attribute("Type") ?? "String", (string)xProp.Attribute("Default"),
 						(uint?)xProp.Attribute("Instances") ?? 1, (bool?)xProp.Attribute("ReadOnly") ?? false));
 				}
@@ -174,9 +174,8 @@ namespace Albetro.NodeEngine
 	{
 		private readonly string m_strDefault;
 
-		internal NodeClassProperty(NodeClass nc, string strName, string strType, string strDefault, uint dwInstances, bool bReadOnly)
+		internal NodeClassProperty(string strName, string strType, string strDefault, uint dwInstances, bool bReadOnly)
 		{
-			Class = nc;
 			Name = strName;
 			Type = strType;
 			m_strDefault = strDefault;
@@ -184,7 +183,6 @@ namespace Albetro.NodeEngine
 			ReadOnly = bReadOnly;
 		}
 
-		public NodeClass Class { get; private set; }
 		public string Name { get; private set; }
 		public string Type { get; private set; }
 		public uint Instances { get; private set; }
