@@ -102,11 +102,11 @@ class NCH_Ethernet : NodeClassHelper
     {
         if (String.Compare(node.Class.Name, "LinkAggregation", false) == 0)
         {
-            // The flag is raised only while member interfaces are refreshed after an aggregation
-            // is deleted, and cleared afterwards.
-            Module1.suppressLinkAggregationLookup = true;
+            // The aggregation is hidden only while member interfaces are refreshed after it is
+            // deleted, and shown again afterwards.
+            Module1.suppressLinkAggregationLookup = node;
             OnLAInterfaceEdit(node);
-            Module1.suppressLinkAggregationLookup = false;
+            Module1.suppressLinkAggregationLookup = null;
         }
     }
 

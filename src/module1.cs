@@ -8,7 +8,7 @@ using System.Security.Cryptography;
 internal partial class Module1
 {
     [FixedAddressValueType]
-    internal static bool suppressLinkAggregationLookup;
+    internal static Node suppressLinkAggregationLookup;
 
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool IsNullValue(object obj)
@@ -144,7 +144,8 @@ internal partial class Module1
         {
             return false;
         }
-        // The list of visited groups stops cycles: a group that is met again returns false.
+        // The list holds the groups on the current path and stops cycles: a group that is met
+        // again on it returns false.
         if (list.Contains(node))
         {
             return false;
@@ -213,6 +214,7 @@ internal partial class Module1
                 }
             }
         }
+        list.Remove(node);
         return true;
     }
 
@@ -1333,8 +1335,8 @@ internal partial class Module1
         {
             UpdateIP6AddressReference(nodeIf, "IPv6IP", "_ip6", string.Format(text3, "IPv6 address"), text, null, nodeClass);
             Node node = AsNode(nodeIf.GetValue("IPv6Network"));
-            // This throws if the interface has no IPv6 network node.
-            NodeProperty property = node.GetProperty("Address");
+            // With no IPv6 network node there is nothing to copy.
+            NodeProperty property = node == null ? null : node.GetProperty("Address");
             if (property != null && node.IsAddedByRef)
             {
                 string text6 = property.GetValue().ToString();
@@ -1484,9 +1486,9 @@ internal partial class Module1
         for (int i = 0; i < listView.Count; i++)
         {
             Node node2 = listView[i];
-            // Setting suppressLinkAggregationLookup makes every check fail, so the method returns
-            // null without looking at members. Disabled aggregations never count.
-            if (node2 != null && !suppressLinkAggregationLookup && !node2.IsDisabled() && node2.GetProperty("Members").GetAllReferences(NodeVersion.High).Contains(node))
+            // The aggregation held in suppressLinkAggregationLookup is skipped. Disabled aggregations
+            // never count.
+            if (node2 != null && node2 != suppressLinkAggregationLookup && !node2.IsDisabled() && node2.GetProperty("Members").GetAllReferences(NodeVersion.High).Contains(node))
             {
                 ((IDisposable)listView).Dispose();
                 return node2;

@@ -191,16 +191,16 @@ public class ConditionTests
 	{
 		Config c = new Config();
 		// IsHost, IsNet, IsRange, IsDNS, IsHostList, IsNetList, IsRangeList, IsRangeListUA, IsUA
-		Assert.Equal("110100000", Address(c, c.Add("IP4Address", "host", "Address", "10.0.0.1")));
-		Assert.Equal("010100000", Address(c, c.Add("IP4Address", "net", "Address", "10.0.0.0/24")));
-		Assert.Equal("000100000", Address(c, c.Add("IP4Address", "wild", "Address", "10.0.0.0/255.0.255.0")));
+		Assert.Equal("110100001", Address(c, c.Add("IP4Address", "host", "Address", "10.0.0.1")));
+		Assert.Equal("010100001", Address(c, c.Add("IP4Address", "net", "Address", "10.0.0.0/24")));
+		Assert.Equal("000100001", Address(c, c.Add("IP4Address", "wild", "Address", "10.0.0.0/255.0.255.0")));
 		Assert.Equal("001000000", Address(c, c.Add("IP4Address", "range", "Address", "10.0.0.1-10.0.0.9")));
 		Assert.Equal("110100000", Address(c, c.Add("IP6Address", "h6", "Address", "2001:db8::1")));
 		Assert.Equal("010100000", Address(c, c.Add("IP6Address", "n6", "Address", "2001:db8::/64")));
 		Assert.Equal("000100000", Address(c, c.Add("IP6Address", "m6", "Address", "::ffff:1.2.3.4")));
-		// User authentication hides an address from every condition.
-		Assert.Equal("000000000", Address(c, c.Add("IP4Address", "ua", "Address", "10.0.0.2", "NoDefinedCredentials", true)));
-		Assert.Equal("000000000", Address(c, c.Add("IP4Address", "ua2", "Address", "10.0.0.3", "UserAuthGroups", "staff")));
+		// User authentication hides an address from every condition but IsUA.
+		Assert.Equal("000000001", Address(c, c.Add("IP4Address", "ua", "Address", "10.0.0.2", "NoDefinedCredentials", true)));
+		Assert.Equal("000000001", Address(c, c.Add("IP4Address", "ua2", "Address", "10.0.0.3", "UserAuthGroups", "staff")));
 		Assert.Equal("000000000", Address(c, c.Add("FQDNAddress", "fqdn", "Address", "www.example.com")));
 
 		Error err = null;
@@ -228,12 +228,16 @@ public class ConditionTests
 		Assert.True(ha.SetValue("Address", 0, host));
 		Assert.Equal("000000000", Address(c, ha));
 		Assert.True(ha.SetValue("Address", 1, host2));
-		Assert.Equal("110100000", Address(c, ha));
+		Assert.Equal("110100001", Address(c, ha));
 		Assert.True(ha.SetValue("Address", 1, net));
-		Assert.Equal("010100000", Address(c, ha));
+		Assert.Equal("010100001", Address(c, ha));
 		Assert.True(ha.SetValue("Address", 0, net));
 		Assert.True(ha.SetValue("Address", 1, host));
-		Assert.Equal("010100000", Address(c, ha));
+		Assert.Equal("010100001", Address(c, ha));
+		// Cluster node 1 reads the same two addresses.
+		Config.Edit(c.Add("HighAvailability", "HighAvailability"), "Enabled", true, "NodeID", 1);
+		Assert.Same(host, ha.GetValue("Address"));
+		Assert.Equal("010100001", Address(c, ha));
 
 		Node ha6 = c.Add("IP6HAAddress", "ha6");
 		Assert.True(ha6.SetValue("Address", 0, h6));
@@ -256,11 +260,15 @@ public class ConditionTests
 
 		// One member is tested as that address; a list tests each member.
 		Node one = c.Add("IP4Group", "one", "Members", Members(host));
-		Assert.Equal("110111000", Address(c, one));
+		Assert.Equal("110111001", Address(c, one));
 		Assert.Equal("000001000", Address(c, c.Add("IP4Group", "many", "Members", Members(host, net))));
 		Assert.Equal("000000010", Address(c, c.Add("IP4Group", "ranges", "Members", Members(range, uaRange))));
 		Assert.Equal("000000010", Address(c, c.Add("IP4Group", "uagroup", "Members", Members(range), "NoDefinedCredentials", true)));
 		Assert.Equal("000011000", Address(c, c.Add("IP4Group", "nested", "Members", Members(host, one))));
+		Node hosts = c.Add("IP4Group", "hosts", "Members", Members(host, host));
+		Node left = c.Add("IP4Group", "left", "Members", Members(hosts));
+		Node right = c.Add("IP4Group", "right", "Members", Members(hosts));
+		Assert.Equal("000011000", Address(c, c.Add("IP4Group", "shared", "Members", Members(left, right))));
 		Assert.Equal("000001000", Address(c, c.Add("IP6Group", "g6", "Members", Members(h6, n6))));
 		// An excluded member is no single member, but a list still tests it.
 		Assert.Equal("000011000", Address(c, c.Add("IP4Group", "excl", "Members", Members("!", host))));

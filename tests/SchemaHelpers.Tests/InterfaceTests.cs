@@ -78,6 +78,10 @@ public class InterfaceTests
 
 		Config.Edit(lan, "DefaultGateway", gw, "AutoInterfaceNetworkRoute", false);
 		Assert.Equal(new[] { "lan all-nets gw" }, Routes(main, "Route"));
+		// Another routing table takes the routes along.
+		Config.Edit(lan, "MemberOfRoutingTable", "rt2", "RoutingTable", rt2);
+		Assert.Empty(Routes(main, "Route"));
+		Assert.Equal(new[] { "lan all-nets gw" }, Routes(rt2, "Route"));
 
 		// A disabled interface, one still being edited, or any while the host loads, changes nothing.
 		Node dmz = c.Add("Ethernet", "dmz");
@@ -89,7 +93,7 @@ public class InterfaceTests
 		lan.BeginEdit();
 		lan.SetValue("AutoDefaultGatewayRoute", false);
 		c.Helper("Ethernet").PostEndEdit(lan);
-		Assert.Equal(new[] { "lan all-nets gw" }, Routes(main, "Route"));
+		Assert.Equal(new[] { "lan all-nets gw" }, Routes(rt2, "Route"));
 		Assert.Equal(0, dmz.GetValue("SNMPIndex"));
 	}
 
@@ -163,6 +167,13 @@ public class InterfaceTests
 		Assert.Empty(Routes(main, "Route6"));
 		Assert.Null(c.NS.FindNodeByPath("lan_AutoRA"));
 		Assert.Equal(new[] { "lan net " }, Routes(main, "Route"));
+
+		// With no IPv6 network there is nothing to copy, and the rest of the update goes on.
+		Node dmz = c.Add("Ethernet", "dmz", "Network", net);
+		Config.Edit(dmz, "EnableIPv6", true, "AutoIPv6IP", true, "RouterDiscovery", true);
+		Assert.Equal("::", Find("dmz_ip6").GetValue("Address").ToString());
+		Assert.Equal("::/0", Find("dmz_net6").GetValue("Address").ToString());
+		Assert.Equal(new[] { "dmz dmz_net6 ", "dmz all-nets6 dmz_gw6" }, Routes(main, "Route6"));
 	}
 
 	[Fact]
@@ -180,16 +191,19 @@ public class InterfaceTests
 		Assert.False(c.Helper("LinkAggregation").Validate(la2));
 		Assert.Equal("eth1 is already a member of la1", la2.GetProperty("Members").LastError.Message);
 
+		// Deleting one aggregation leaves the other's members tagged.
+		Node eth2 = c.Add("Ethernet", "eth2", "Comments", "backup", "Network", net);
+		Config.Edit(la2, "Members", List(eth2));
+		Assert.Equal("LinkAggregation la2. backup", eth2.GetValue("Comments"));
 		Error err = null;
 		Assert.True(la1.Delete(ref err));
 		Assert.Equal("uplink", eth1.GetValue("Comments"));
-		Assert.Contains("eth1 net ", Routes(main, "Route"));
+		Assert.Equal("LinkAggregation la2. backup", eth2.GetValue("Comments"));
+		Assert.Equal(new[] { "eth1 net ", "la2 net " }, Routes(main, "Route"));
 
-		Config.Edit(la2, "Comments", "second");
-		Assert.Equal("LinkAggregation la2. uplink", eth1.GetValue("Comments"));
 		la2.Disable();
-		Assert.Equal("uplink", eth1.GetValue("Comments"));
-		Assert.Contains("eth1 net ", Routes(main, "Route"));
+		Assert.Equal("backup", eth2.GetValue("Comments"));
+		Assert.Contains("eth2 net ", Routes(main, "Route"));
 	}
 
 	[Fact]

@@ -3,8 +3,9 @@ using System;
 namespace Albetro.NodeEngine
 {
 	/// <summary>
-	/// The kinds of address an address condition asks for. IP, Network, Any and AllowUserAuth are
-	/// the same bits as Host, Net, DNS and UserAuth.
+	/// The kinds of address an address condition asks for. DNS and Any are the empty value 0, no
+	/// restriction on the kind; IP, Network and AllowUserAuth are the same bits as Host, Net and
+	/// UserAuth.
 	/// </summary>
 	[Flags]
 	public enum AddressNodeType
@@ -12,7 +13,7 @@ namespace Albetro.NodeEngine
 		Host = 1,
 		Net = 2,
 		Range = 4,
-		DNS = 8,
+		DNS = 0,
 		UserAuth = 16,
 		Group = 32,
 		IPv6 = 64,

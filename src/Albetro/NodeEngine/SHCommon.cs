@@ -552,7 +552,7 @@ namespace Albetro.NodeEngine
 					return false;
 
 				// Get value
-				System.Object oPrim = npAddress.GetValue();
+				System.Object oPrim = npAddress.GetInstanceValue(0);
 
 				// Address element is a dynamic value until HA has been configured
 				if (oPrim == null)
