@@ -58,7 +58,7 @@ class NCH_Ethernet : NodeClassHelper
                                 ArrayList refArrayToCheck = laInterfaceToCheck.GetProperty("Members").GetAllReferences(NodeVersion.Registered);
                                 // An interface may belong to at most one aggregation; the first
                                 // clash found sets the error on Members and stops the check.
-                                if (refArrayToCheck.Contains(nodeInterfaceInLA))
+                                if (refArrayToCheck != null && refArrayToCheck.Contains(nodeInterfaceInLA))
                                 {
                                     string strError = String.Format("{0} is already a member of {1}", nodeInterfaceInLA.Name, laInterfaceToCheck.Name);
                                     npMember.LastError = Err.Custom(strError);

@@ -28,8 +28,8 @@ class NCH_EthernetDevice : NodeClassHelper
 		bool bModified = false;
 		bool bIxp = false;
 
-		// ToString on a null driver value throws before this check, so the check never sees null.
-		String driver = nodeEthernetDevice.GetValue("EthernetDriver").ToString();
+		// With no driver value set, Media and Duplex are left as they are.
+		String driver = nodeEthernetDevice.GetValue("EthernetDriver")?.ToString();
 
 		if (driver != null)
 		{
@@ -78,13 +78,12 @@ class NCH_EthernetDevice : NodeClassHelper
 							propDuplex.ReadOnly = false;
 						}
 					}
+				}
 
-					// The edit is closed only if a value was changed. It sits inside the Duplex
-					// check, so a Media-only change is not closed here when Duplex is missing.
-					if (bModified)
-					{
-						nodeEthernetDevice.EndEdit();
-					}
+				// The edit is closed only if a value was changed.
+				if (bModified)
+				{
+					nodeEthernetDevice.EndEdit();
 				}
 				
 			}

@@ -87,8 +87,8 @@ class NCH_HighAvailability : NodeClassHelper
 							}
 						}
 					}
-					ethView.Dispose();
 				}
+				ethView.Dispose();
 			}
 		}
 	}
@@ -232,8 +232,8 @@ class NCH_HighAvailability : NodeClassHelper
 							}
 						}
 					}
-					ethView.Dispose();
 				}
+				ethView.Dispose();
 			}
 		}
 	}

@@ -21,9 +21,8 @@ class NCH_IPRule : NodeClassHelper
 		string action = null;
 		if (propAction.GetValue() != null && propAction.GetValue() != System.DBNull.Value)
 			action = propAction.GetValue() as string;
-		// A rule with no action string is checked too, as is a SAT rule that sets a translate-to
-		// port.
-		if (action == null || (action.Equals("SAT") && propSATTranslate.GetValue() != null && propSATTranslate.GetValue() != System.DBNull.Value))
+		// Only a SAT rule that sets a translate-to port is checked.
+		if (action != null && action.Equals("SAT") && propSATTranslate.GetValue() != null && propSATTranslate.GetValue() != System.DBNull.Value)
 		{
 			NodeProperty prop = node.GetProperty("Service");
 			Node serv = null;

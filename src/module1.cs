@@ -1384,6 +1384,7 @@ internal partial class Module1
                 {
                     // Returns 0 as soon as one interface lacks the property, so interfaces already
                     // renumbered keep their new values.
+                    listView.Dispose();
                     return 0;
                 }
                 // Index properties are read-only, so each is opened for the single write and
@@ -1397,6 +1398,7 @@ internal partial class Module1
                 node2.EndEdit();
             }
         }
+        listView.Dispose();
         nodeClass = nS.FindClass("Interface");
         if (nodeClass == null)
         {
@@ -1420,6 +1422,7 @@ internal partial class Module1
                     NodeProperty property2 = node3.GetProperty("SNMPIndex");
                     if (property2 == null)
                     {
+                        listView.Dispose();
                         return 0;
                     }
                     node3.BeginEditReadOnly();
@@ -1432,6 +1435,7 @@ internal partial class Module1
                 }
             }
         }
+        listView.Dispose();
         Node node4 = nS.FindNodeByPath("Device");
         if (node4 == null)
         {
@@ -1463,10 +1467,11 @@ internal partial class Module1
         {
             return null;
         }
-        // If the class is not found the view is left undisposed and null is returned.
+        // If the class is not found the view is disposed and null is returned.
         NodeClass nodeClass = ns.FindClass(strNodeClass);
         if (nodeClass == null)
         {
+            listView.Dispose();
             return null;
         }
         ((NodeView)listView).AddNodeClassFilter(nodeClass, false);

@@ -97,7 +97,7 @@ public class ConditionTests
 			err = null;
 			Assert.Equal(String.Empty, Call(sh, c, "HardwareModel", null, true, ref err));
 			Assert.Equal(true, Call(sh, c, "Supports", null, true, ref err, "x"));
-			Assert.Equal(true, Call(sh, c, "MinLength", null, true, ref err, "x"));
+			Assert.Equal(true, Call(sh, c, "MinLength", null, true, ref err, 128));
 			Assert.Null(err);
 		}
 		// Without a node set (validating a selection) ServiceType holds.

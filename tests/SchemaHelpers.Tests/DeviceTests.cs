@@ -120,6 +120,8 @@ public class DeviceTests
 		Config.Edit(dev, "EthernetDriver", "E1000EthernetDriver");
 		Assert.True(dev.SetValue("Media", "10Half"));
 		Assert.True(dev.SetValue("Duplex", "Half"));
+		// With no driver set, the edit still goes through.
+		Config.Edit(dev, "EthernetDriver", null);
 
 		// Only node 0 copies the PCI values.
 		Config.Edit(ha, "NodeID", 1);

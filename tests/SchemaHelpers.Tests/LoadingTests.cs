@@ -52,5 +52,11 @@ public class LoadingTests
 		}
 		Assert.Null(gateway.FindClassIgnoreCondition("Route").Helper);
 		Assert.Null(gateway.FindClassIgnoreCondition("IP6Address").Helper);
+
+		// A null include is skipped.
+		gateway.Includes.Insert(0, null);
+		SHSecGate withNull = new SHSecGate();
+		withNull.Init(gateway);
+		Assert.Equal("img_Ethernet.png", withNull.GetImageResourceName(ncEthernet, null, "img_", ".png"));
 	}
 }

@@ -94,10 +94,10 @@ public class ValidatorTests
 		Assert.False(helper.Validate(rule));
 		Assert.Equal("SAT port translation needs a service with a single destination port, not a list.", LastError(rule, "SATTranslateToPort"));
 
-		// Only SAT rules that translate the port, or rules without an action, are checked.
+		// Only SAT rules that translate the port are checked.
 		Assert.True(helper.Validate(c.Add("IPRule", "sat2", "Action", "SAT", "Service", tcp)));
 		Assert.True(helper.Validate(c.Add("IPRule", "allow", "SATTranslateToPort", 8080)));
-		Assert.False(helper.Validate(c.Add("IPRule", "none", "Action", null, "Service", tcp)));
+		Assert.True(helper.Validate(c.Add("IPRule", "none", "Action", null, "Service", tcp)));
 	}
 
 	[Fact]

@@ -124,9 +124,6 @@ namespace Albetro.NodeEngine
 					return null;
 				}
 
-				if (bValidateOnly)
-					return true;
-
 				// A null from the conversion means the argument is not an integer; it is reported
 				// as a type error, not as a failed condition.
 				System.ValueType vtParamsBits = Module1.hl(collArgs[0]);
@@ -146,6 +143,9 @@ namespace Albetro.NodeEngine
 					return null;
 				}
 				iMinLen /= 8; // bits vs. bytes
+
+				if (bValidateOnly)
+					return true;
 
 				// Only PSK nodes are measured; every other class passes the check.
 				if (nc.Name.Equals("PSK"))
@@ -183,9 +183,6 @@ namespace Albetro.NodeEngine
 					return null;
 				}
 
-				if (bValidateOnly)
-					return true;
-
 				System.ValueType vtParamsBits = Module1.hl(collArgs[0]);
 
 				if (vtParamsBits == null)
@@ -201,6 +198,9 @@ namespace Albetro.NodeEngine
 					return null;
 				}
 				iMaxLen /= 8; // bits vs. bytes
+
+				if (bValidateOnly)
+					return true;
 
 				if (nc.Name.Equals("PSK"))
 				{

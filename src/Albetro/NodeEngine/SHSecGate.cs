@@ -29,9 +29,8 @@ namespace Albetro.NodeEngine
 				for (int i = 0; i < iCount; i++)
 				{
 					Schema s = includes[i] as Schema;
-					// Non-schema entries are skipped, but a null entry is not skipped and reaches
-					// the name check below.
-					if (s == null && includes[i] != null)
+					// Null and non-schema entries are skipped.
+					if (s == null)
 					{
 						continue;
 					}
