@@ -135,20 +135,20 @@ class NCH_Ethernet : NodeClassHelper
 
         // Any missing or unreadable field below ends the update silently, leaving earlier derived
         // entries as they were.
-        Int64? nMetric      = (int?)Module1.hl(nodeEthernet.GetValue("Metric"));
+        Int64? nMetric      = (int?)Module1.AsInt32(nodeEthernet.GetValue("Metric"));
         if (nMetric == null)
             return;
 
-        bool? bDHCP         = (bool?)Module1.hw(nodeEthernet.GetValue("DHCPEnabled"));
+        bool? bDHCP         = (bool?)Module1.AsBoolean(nodeEthernet.GetValue("DHCPEnabled"));
         if (bDHCP == null)
             return;
-        bool? bAutoSwitch   = (bool?)Module1.hw(nodeEthernet.GetValue("AutoSwitchRoute"));
+        bool? bAutoSwitch   = (bool?)Module1.AsBoolean(nodeEthernet.GetValue("AutoSwitchRoute"));
         if (bAutoSwitch == null)
             return;
-        bool? bAutoNet      = (bool?)Module1.hw(nodeEthernet.GetValue("AutoInterfaceNetworkRoute"));
+        bool? bAutoNet      = (bool?)Module1.AsBoolean(nodeEthernet.GetValue("AutoInterfaceNetworkRoute"));
         if (bAutoNet == null)
             return;
-        bool? bAutoDef      = (bool?)Module1.hw(nodeEthernet.GetValue("AutoDefaultGatewayRoute"));
+        bool? bAutoDef      = (bool?)Module1.AsBoolean(nodeEthernet.GetValue("AutoDefaultGatewayRoute"));
         if (bAutoDef == null)
             return;
 
@@ -254,7 +254,7 @@ class NCH_Ethernet : NodeClassHelper
         if (_nodeNetIPv6InNetlist == null)
             return;
 
-        bool? _useIPv6 = (bool?)Module1.hw(nodeEthernet.GetValue("EnableIPv6"));
+        bool? _useIPv6 = (bool?)Module1.AsBoolean(nodeEthernet.GetValue("EnableIPv6"));
         if (_useIPv6 == null) return;
         // With IPv6 off, the IPv6 routes and router advertisement are removed, whatever their
         // other settings say.
@@ -271,7 +271,7 @@ class NCH_Ethernet : NodeClassHelper
             return;
         }
 
-        bool? _dhcp6enabled = (bool?)Module1.hw(nodeEthernet.GetValue("DHCPv6Enabled"));
+        bool? _dhcp6enabled = (bool?)Module1.AsBoolean(nodeEthernet.GetValue("DHCPv6Enabled"));
         if (_dhcp6enabled == null) return;
 
         byte _chhcp6 = (byte)((_dhcp6enabled==true)?1:0);
@@ -280,11 +280,11 @@ class NCH_Ethernet : NodeClassHelper
 
         //// SLAAC + RA
         bool? _useAlla;
-        _useAlla = (bool?)Module1.hw(nodeEthernet.GetValue("AutoIPv6IP"));
+        _useAlla = (bool?)Module1.AsBoolean(nodeEthernet.GetValue("AutoIPv6IP"));
         if (_useAlla == null) return;
         
         bool? _useRA;
-        _useRA = (bool?)Module1.hw(nodeEthernet.GetValue("RouterDiscovery"));
+        _useRA = (bool?)Module1.AsBoolean(nodeEthernet.GetValue("RouterDiscovery"));
         if (_useRA == null) return;
 
         byte _ch_alla = (byte)((_useAlla==true)?1:0);
@@ -311,7 +311,7 @@ class NCH_Ethernet : NodeClassHelper
             nodeIntfListIP4, nodeEthernet, _nodedefIPv6, _nodeNetIPv6InNetlist, nMetric);
 
         bool? _useRouteAdvertisement;
-        _useRouteAdvertisement = (bool?)Module1.hw(nodeEthernet.GetValue("EnableRouterAdvertisement"));
+        _useRouteAdvertisement = (bool?)Module1.AsBoolean(nodeEthernet.GetValue("EnableRouterAdvertisement"));
         if (_useRouteAdvertisement == null) return;
         
         byte _useRouteAdvertisement_bool = (byte)((_useRouteAdvertisement==true)?1:0);

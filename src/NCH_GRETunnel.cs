@@ -23,10 +23,10 @@ class NCH_GRETunnel : NodeClassHelper
 		Node nodeNetwork = Module1.AsNode(nodeGRETunnel.GetValue("Network"));
 		if(nodeNetwork == null) return;
 		
-		Int64? nMetric = (int?)Module1.hl(nodeGRETunnel.GetValue("Metric"));
+		Int64? nMetric = (int?)Module1.AsInt32(nodeGRETunnel.GetValue("Metric"));
 		if(nMetric == null) return;
 		
-		bool? bAutoNet = (bool?)Module1.hw(nodeGRETunnel.GetValue("AutoInterfaceNetworkRoute"));
+		bool? bAutoNet = (bool?)Module1.AsBoolean(nodeGRETunnel.GetValue("AutoInterfaceNetworkRoute"));
 		if(bAutoNet == null) return;
 			
 		Node nodeIntfList = Module1.FindMainRoutingTable(nodeGRETunnel.NS);

@@ -48,7 +48,7 @@ class NCH_IP4Address : NodeClassHelper
 
 			if (strContainingNodeClass.Equals("Ethernet"))
 			{
-				System.ValueType bDHCPEnabled = Module1.hw(refNode.GetValue("DHCPEnabled"));
+				System.ValueType bDHCPEnabled = Module1.AsBoolean(refNode.GetValue("DHCPEnabled"));
 
 				// An Ethernet referrer with an unreadable DHCPEnabled value stops the scan and
 				// returns 0.

@@ -23,10 +23,10 @@ class NCH_IP6in4Tunnel : NodeClassHelper
 		
 		if(nodeNetwork == null) return;
 		
-		Int64? nMetric = (int?)Module1.hl(node6in4Tunnel.GetValue("Metric"));
+		Int64? nMetric = (int?)Module1.AsInt32(node6in4Tunnel.GetValue("Metric"));
 		if(nMetric == null) return;
 			
-		bool? bAutoNet = (bool?)Module1.hw(node6in4Tunnel.GetValue("AutoInterfaceNetworkRoute"));
+		bool? bAutoNet = (bool?)Module1.AsBoolean(node6in4Tunnel.GetValue("AutoInterfaceNetworkRoute"));
 		if(bAutoNet == null) return;
 		
 		Node nodeIntfList = Module1.FindMainRoutingTable(node6in4Tunnel.NS);

@@ -23,10 +23,10 @@ class NCH_LoopbackInterface : NodeClassHelper
 		Node nodeNetwork = Module1.AsNode(nodeLoopBack.GetValue("Network"));
 		if(nodeNetwork == null) return;
 		
-		Int64? nMetric = (int?)Module1.hl(nodeLoopBack.GetValue("Metric"));
+		Int64? nMetric = (int?)Module1.AsInt32(nodeLoopBack.GetValue("Metric"));
 		if(nMetric == null) return;
 
-		bool? bAutoNet = (bool?)Module1.hw(nodeLoopBack.GetValue("AutoInterfaceNetworkRoute"));
+		bool? bAutoNet = (bool?)Module1.AsBoolean(nodeLoopBack.GetValue("AutoInterfaceNetworkRoute"));
 		if(bAutoNet == null) return;
 		
 		Node nodeIntfList = Module1.FindMainRoutingTable(nodeLoopBack.NS);
@@ -37,7 +37,7 @@ class NCH_LoopbackInterface : NodeClassHelper
 			nodeIntfList, nodeLoopBack, nodeNetwork, nMetric, null);
 
 		////////
-		bool? _useIPv6 = (bool?)Module1.hw(nodeLoopBack.GetValue("EnableIPv6"));
+		bool? _useIPv6 = (bool?)Module1.AsBoolean(nodeLoopBack.GetValue("EnableIPv6"));
 		if(_useIPv6 == null) return;
 		
 		if(_useIPv6 != true)
@@ -59,7 +59,7 @@ class NCH_LoopbackInterface : NodeClassHelper
 				}
 			
 			// Removes the IPv6 direct route from that table when IPv6 is off.
-			Module1.ij(false, _memoRouteTable, 
+			Module1.UpdateRoute(false, _memoRouteTable, 
 				_routeTableNode, nodeLoopBack, null,
 				_settedDefNode, nMetric, "DirectRoute", nodeLoopBack, 
 				_useInterface, null, _updateProp);

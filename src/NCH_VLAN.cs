@@ -31,7 +31,7 @@ class NCH_VLAN : NodeClassHelper
 		string slName = Module1.AsString(nodeVLAN.GetValue("Name"));
 		if(slName == null) return;
 		
-		bool? bDHCP = (bool?)Module1.hw(nodeVLAN.GetValue("DHCPEnabled"));
+		bool? bDHCP = (bool?)Module1.AsBoolean(nodeVLAN.GetValue("DHCPEnabled"));
 		if(bDHCP == null) return;
 		byte r;
 		if(true == bDHCP) r = 1;
@@ -42,16 +42,16 @@ class NCH_VLAN : NodeClassHelper
 			
 		if(nodeNetwork == null) return;
 		
-		Int64? nMetric = (int?)Module1.hl(nodeVLAN.GetValue("Metric"));
+		Int64? nMetric = (int?)Module1.AsInt32(nodeVLAN.GetValue("Metric"));
 		if(nMetric == null) return;
 		
-		bool? bAutoSwitch = (bool?)Module1.hw(nodeVLAN.GetValue("AutoSwitchRoute"));
+		bool? bAutoSwitch = (bool?)Module1.AsBoolean(nodeVLAN.GetValue("AutoSwitchRoute"));
 		if(bAutoSwitch == null) return;
 
-		bool? bAutoNet = (bool?)Module1.hw(nodeVLAN.GetValue("AutoInterfaceNetworkRoute"));
+		bool? bAutoNet = (bool?)Module1.AsBoolean(nodeVLAN.GetValue("AutoInterfaceNetworkRoute"));
 		if(bAutoNet == null) return;
 			
-		bool? bAutoDef = (bool?)Module1.hw(nodeVLAN.GetValue("AutoDefaultGatewayRoute"));
+		bool? bAutoDef = (bool?)Module1.AsBoolean(nodeVLAN.GetValue("AutoDefaultGatewayRoute"));
 		if(bAutoDef == null) return;
 
 		Node nodeDef = Module1.AsNode(nodeVLAN.GetValue("DefaultGateway"));
@@ -88,7 +88,7 @@ class NCH_VLAN : NodeClassHelper
 		Node _nodeNetIPv6InNetlist = Module1.FindAddressNode("all-nets6", nodeVLAN.NS, ncIP6);
 		if(_nodeNetIPv6InNetlist == null) return;
 
-		bool? bUseIPv6 = (bool?)Module1.hw(nodeVLAN.GetValue("EnableIPv6"));
+		bool? bUseIPv6 = (bool?)Module1.AsBoolean(nodeVLAN.GetValue("EnableIPv6"));
 		if(bUseIPv6 == null) return;
 
 		// Disabling IPv6 removes IPv6 routes and router advertisement.
@@ -105,7 +105,7 @@ class NCH_VLAN : NodeClassHelper
 			return;
 		}
 		
-		bool? _dhcp6enabled = (bool?)Module1.hw(nodeVLAN.GetValue("DHCPv6Enabled"));
+		bool? _dhcp6enabled = (bool?)Module1.AsBoolean(nodeVLAN.GetValue("DHCPv6Enabled"));
 		if(_dhcp6enabled == null) return;
 
 		byte _chhcp6 = (byte)((_dhcp6enabled==true)?1:0);
@@ -113,11 +113,11 @@ class NCH_VLAN : NodeClassHelper
 			return;
 
 		bool? _useAlla;
-		_useAlla = (bool?)Module1.hw(nodeVLAN.GetValue("AutoIPv6IP"));
+		_useAlla = (bool?)Module1.AsBoolean(nodeVLAN.GetValue("AutoIPv6IP"));
 		if(_useAlla == null) return;
 
 		bool? _useRA;
-		_useRA = (bool?)Module1.hw(nodeVLAN.GetValue("RouterDiscovery"));
+		_useRA = (bool?)Module1.AsBoolean(nodeVLAN.GetValue("RouterDiscovery"));
 		if(_useRA == null) return;
 		
 		byte _ch_alla = (byte)((_useAlla==true)?1:0);
@@ -141,7 +141,7 @@ class NCH_VLAN : NodeClassHelper
 			nodeIntfList, nodeVLAN, _nodedefIPv6, _nodeNetIPv6InNetlist, nMetric);
 
 		bool? _useRouteAdvertisement;
-		_useRouteAdvertisement = (bool?)Module1.hw(nodeVLAN.GetValue("EnableRouterAdvertisement"));
+		_useRouteAdvertisement = (bool?)Module1.AsBoolean(nodeVLAN.GetValue("EnableRouterAdvertisement"));
 		if(_useRouteAdvertisement == null) return;
 		
 		byte _useRouteAdvertisement_bool = (byte)((_useRouteAdvertisement==true)?1:0);

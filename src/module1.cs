@@ -560,7 +560,7 @@ internal partial class Module1
             }
             string text3 = string.Format("Default route over interface {0}.", text2);
             // The gateway may be null only when the route is being removed.
-            return ij(bAddRoute, strRouteClass, node, nodeInterface, nodeAllnets, nodeGateway, iMetric, "AllnetsRoute", nodeInterface, text3, null, null);
+            return UpdateRoute(bAddRoute, strRouteClass, node, nodeInterface, nodeAllnets, nodeGateway, iMetric, "AllnetsRoute", nodeInterface, text3, null, null);
         }
         return null;
     }
@@ -617,13 +617,13 @@ internal partial class Module1
             // missing no route is made.
             if (bAutoSwitchRoute != null && (bool)bAutoSwitchRoute == @bool)
             {
-                valueType = hw(nodeInterface.GetValue("BroadcastFwd"));
+                valueType = AsBoolean(nodeInterface.GetValue("BroadcastFwd"));
                 if (valueType == null)
                 {
                     return null;
                 }
             }
-            return ij(bAddRoute, strRouteClass, node2, nodeInterface, nodeNetwork, node, iMetric, "DirectRoute", nodeInterface, text, bAutoSwitchRoute, valueType);
+            return UpdateRoute(bAddRoute, strRouteClass, node2, nodeInterface, nodeNetwork, node, iMetric, "DirectRoute", nodeInterface, text, bAutoSwitchRoute, valueType);
         }
         return null;
     }
@@ -1057,10 +1057,11 @@ internal partial class Module1
                 // point at terminated memory.
                 object obj = new string(pszClientType);
                 string value = string.Format("{0} client {1}.", obj, text);
-                // The first {0} is left open here and filled in per address by ir_IP, for example
-                // "IP address received from ... client X.".
+                // The first {0} is left open here and filled in per address by
+                // UpdatePPPClientAddressReferences, for example "IP address received from ...
+                // client X.".
                 string text2 = "{0} received from " + value;
-                ir_IP(nodePPPClient, text2, nodeClass);
+                UpdatePPPClientAddressReferences(nodePPPClient, text2, nodeClass);
                 // When the client is in edit mode the edit is only closed here and the route
                 // update is skipped; it happens on a later call made outside edit mode.
                 if (nodePPPClient.EditMode)
@@ -1069,13 +1070,13 @@ internal partial class Module1
                 }
                 else
                 {
-                    ValueType valueType = hw(nodePPPClient.GetValue("AutoInterfaceNetworkRoute"));
+                    ValueType valueType = AsBoolean(nodePPPClient.GetValue("AutoInterfaceNetworkRoute"));
                     if (valueType != null)
                     {
                         Node node = AsNode(nodePPPClient.GetValue("Network"));
                         if (node != null)
                         {
-                            ValueType valueType2 = hl(nodePPPClient.GetValue("Metric"));
+                            ValueType valueType2 = AsInt32(nodePPPClient.GetValue("Metric"));
                             if (valueType2 != null)
                             {
                                 Node node2 = FindMainRoutingTable(nodePPPClient.NS);
@@ -1094,13 +1095,13 @@ internal partial class Module1
         }
     }
 
-    private static void ir_IP(Node nodePPPClient, string text2, NodeClass nodeClass)
+    private static void UpdatePPPClientAddressReferences(Node nodePPPClient, string strCommentFormat, NodeClass nodeClass)
     {
         // Passing a null value means existing automatic objects keep their address and missing
         // ones are created as 0.0.0.0.
-        UpdateIP4AddressReference(nodePPPClient, "IP", "_ip", string.Format(text2, "IP address"), null, nodeClass);
-        UpdateIP4AddressReference(nodePPPClient, "DNS1", "_dns1", string.Format(text2, "Primary DNS server"), null, nodeClass);
-        UpdateIP4AddressReference(nodePPPClient, "DNS2", "_dns2", string.Format(text2, "Secondary DNS server"), null, nodeClass);
+        UpdateIP4AddressReference(nodePPPClient, "IP", "_ip", string.Format(strCommentFormat, "IP address"), null, nodeClass);
+        UpdateIP4AddressReference(nodePPPClient, "DNS1", "_dns1", string.Format(strCommentFormat, "Primary DNS server"), null, nodeClass);
+        UpdateIP4AddressReference(nodePPPClient, "DNS2", "_dns2", string.Format(strCommentFormat, "Secondary DNS server"), null, nodeClass);
     }
 
     internal static void UpdateHADeviceSettings(Node nodeAny)
@@ -1570,7 +1571,7 @@ internal partial class Module1
                 result = false;
                 return result;
             }
-            jw((uint*)pvCipherContext, pachKey);
+            SetCastKey((uint*)pvCipherContext, pachKey);
             result = true;
         }
         else

@@ -3,7 +3,7 @@ using Albetro.NodeEngine;
 using Xunit;
 
 /// <summary>
-/// Jobs 5 to 8: what an interface edit makes, through the interface helpers and Module1.
+/// What an interface edit makes, through the interface helpers and Module1.
 /// </summary>
 public class InterfaceTests
 {

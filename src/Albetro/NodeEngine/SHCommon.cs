@@ -126,7 +126,7 @@ namespace Albetro.NodeEngine
 
 				// A null from the conversion means the argument is not an integer; it is reported
 				// as a type error, not as a failed condition.
-				System.ValueType vtParamsBits = Module1.hl(collArgs[0]);
+				System.ValueType vtParamsBits = Module1.AsInt32(collArgs[0]);
 
 				if (vtParamsBits == null)
 				{
@@ -183,7 +183,7 @@ namespace Albetro.NodeEngine
 					return null;
 				}
 
-				System.ValueType vtParamsBits = Module1.hl(collArgs[0]);
+				System.ValueType vtParamsBits = Module1.AsInt32(collArgs[0]);
 
 				if (vtParamsBits == null)
 				{
@@ -849,7 +849,7 @@ namespace Albetro.NodeEngine
 			if (!HighAvailEnabled(ns, version))
 				return 0;
 
-			ValueType vtNodeID = Module1.hl(GetHighAvailNode(ns).GetValue("NodeID", version, 0));
+			ValueType vtNodeID = Module1.AsInt32(GetHighAvailNode(ns).GetValue("NodeID", version, 0));
 			if (vtNodeID == null)
 				return 0;
 
