@@ -34,19 +34,19 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool HasUserAuthentication(Node node)
     {
-        object value = node.GetValue("UserAuthGroups");
-        object value2 = node.GetValue("NoDefinedCredentials");
+        object userAuthGroups = node.GetValue("UserAuthGroups");
+        object noDefinedCredentials = node.GetValue("NoDefinedCredentials");
         bool result;
-        if (value2 != null && value2 != DBNull.Value)
+        if (noDefinedCredentials != null && noDefinedCredentials != DBNull.Value)
         {
             // Any value of NoDefinedCredentials other than false counts as user authentication,
             // even when there are no auth groups.
-            if (!value2.Equals(false))
+            if (!noDefinedCredentials.Equals(false))
             {
                 result = true;
                 return result;
             }
-            if (value == null || value == DBNull.Value)
+            if (userAuthGroups == null || userAuthGroups == DBNull.Value)
             {
                 result = false;
                 return result;
@@ -54,7 +54,7 @@ internal partial class Module1
         }
         else
         {
-            if (value == null || value == DBNull.Value)
+            if (userAuthGroups == null || userAuthGroups == DBNull.Value)
             {
                 result = false;
                 return result;
@@ -171,17 +171,17 @@ internal partial class Module1
             object obj = nodePropertyValueCollection2[0];
             if (obj != null && (typeof(Node).IsInstanceOfType(obj) || obj.GetType().IsSubclassOf(typeof(Node))))
             {
-                Node node2 = obj as Node;
-                if (node2 == null)
+                Node nodeMember = obj as Node;
+                if (nodeMember == null)
                 {
                     return false;
                 }
                 flag &= ~AddressNodeType.Group;
-                if (node2.Class.Name.Equals("IP6Address"))
+                if (nodeMember.Class.Name.Equals("IP6Address"))
                 {
-                    return IsIP6AddressOfType(node2, flag);
+                    return IsIP6AddressOfType(nodeMember, flag);
                 }
-                return IsIP4AddressOfType(node2, flag);
+                return IsIP4AddressOfType(nodeMember, flag);
             }
             return false;
         }
@@ -191,24 +191,24 @@ internal partial class Module1
             object obj = AsObject(nodePropertyValueCollection[i]);
             if (obj != null || nodePropertyValueCollection[i] == null)
             {
-                Node node2 = obj as Node;
+                Node nodeMember = obj as Node;
                 // Nested groups recurse with the same flag and visited list; plain members are
                 // tested with Group removed.
-                if (node2.Class.Name.Equals("IP4Group") || node2.Class.Name.Equals("IP6Group"))
+                if (nodeMember.Class.Name.Equals("IP4Group") || nodeMember.Class.Name.Equals("IP6Group"))
                 {
-                    if (!IsGroupOfType(node2, flag, list))
+                    if (!IsGroupOfType(nodeMember, flag, list))
                     {
                         return false;
                     }
                 }
-                else if (node2.Class.Name.Equals("IP6Address"))
+                else if (nodeMember.Class.Name.Equals("IP6Address"))
                 {
-                    if (!IsIP6AddressOfType(node2, flag & ~AddressNodeType.Group))
+                    if (!IsIP6AddressOfType(nodeMember, flag & ~AddressNodeType.Group))
                     {
                         return false;
                     }
                 }
-                else if (!IsIP4AddressOfType(node2, flag & ~AddressNodeType.Group))
+                else if (!IsIP4AddressOfType(nodeMember, flag & ~AddressNodeType.Group))
                 {
                     return false;
                 }
@@ -541,33 +541,32 @@ internal partial class Module1
                     return null;
                 }
             }
-            Node node = nodeRoutingTable;
-            string text = AsString(nodeInterface.GetValue("MemberOfRoutingTable"));
+            Node nodeTable = nodeRoutingTable;
+            string strMemberOfRoutingTable = AsString(nodeInterface.GetValue("MemberOfRoutingTable"));
             // An interface that belongs to one routing table, not "All", has its route placed in
             // that table; a missing table gives null.
-            if (text != null && string.Compare(text, "All", true) != 0)
+            if (strMemberOfRoutingTable != null && string.Compare(strMemberOfRoutingTable, "All", true) != 0)
             {
-                node = AsNode(nodeInterface.GetValue("RoutingTable"));
-                if (node == null)
+                nodeTable = AsNode(nodeInterface.GetValue("RoutingTable"));
+                if (nodeTable == null)
                 {
                     return null;
                 }
             }
-            string text2 = AsString(nodeInterface.GetValue("Name"));
-            if (text2 == null)
+            string strInterfaceName = AsString(nodeInterface.GetValue("Name"));
+            if (strInterfaceName == null)
             {
                 return null;
             }
-            string text3 = string.Format("Default route over interface {0}.", text2);
+            string strComment = string.Format("Default route over interface {0}.", strInterfaceName);
             // The gateway may be null only when the route is being removed.
-            return UpdateRoute(bAddRoute, strRouteClass, node, nodeInterface, nodeAllnets, nodeGateway, iMetric, "AllnetsRoute", nodeInterface, text3, null, null);
+            return UpdateRoute(bAddRoute, strRouteClass, nodeTable, nodeInterface, nodeAllnets, nodeGateway, iMetric, "AllnetsRoute", nodeInterface, strComment, null, null);
         }
         return null;
     }
 
     internal static Node UpdateDirectRoute([MarshalAs(UnmanagedType.U1)] bool bAddRoute, string strRouteClass, Node nodeRoutingTable, Node nodeInterface, Node nodeNetwork, ValueType iMetric, ValueType bAutoSwitchRoute)
     {
-        bool @bool = true;
         if (strRouteClass != null && nodeRoutingTable != null && nodeInterface != null)
         {
             if (bAddRoute)
@@ -577,15 +576,14 @@ internal partial class Module1
                     return null;
                 }
             }
-            Node node = null;
-            string text = null;
-            Node node2 = nodeRoutingTable;
-            ValueType valueType = false;
-            string text2 = AsString(nodeInterface.GetValue("MemberOfRoutingTable"));
-            if (text2 != null && string.Compare(text2, "All", true) != 0)
+            string strComment = null;
+            Node nodeTable = nodeRoutingTable;
+            ValueType bBroadcastFwd = false;
+            string strMemberOfRoutingTable = AsString(nodeInterface.GetValue("MemberOfRoutingTable"));
+            if (strMemberOfRoutingTable != null && string.Compare(strMemberOfRoutingTable, "All", true) != 0)
             {
-                node2 = AsNode(nodeInterface.GetValue("RoutingTable"));
-                if (node2 == null)
+                nodeTable = AsNode(nodeInterface.GetValue("RoutingTable"));
+                if (nodeTable == null)
                 {
                     return null;
                 }
@@ -601,29 +599,29 @@ internal partial class Module1
                 {
                     msg = "Transparent mode enabled for network {0} over interface {1}.";
                 }
-                string text3 = AsString(nodeInterface.GetValue("Name"));
-                if (text3 == null)
+                string strInterfaceName = AsString(nodeInterface.GetValue("Name"));
+                if (strInterfaceName == null)
                 {
                     return null;
                 }
-                string text4 = nodeNetwork.Name;
-                if (text4 == null)
+                string strNetworkName = nodeNetwork.Name;
+                if (strNetworkName == null)
                 {
                     return null;
                 }
-                text = string.Format(msg, text4, text3);
+                strComment = string.Format(msg, strNetworkName, strInterfaceName);
             }
             // For automatic switch routes the broadcast forwarding flag is also passed; if it is
             // missing no route is made.
-            if (bAutoSwitchRoute != null && (bool)bAutoSwitchRoute == @bool)
+            if (bAutoSwitchRoute != null && (bool)bAutoSwitchRoute)
             {
-                valueType = AsBoolean(nodeInterface.GetValue("BroadcastFwd"));
-                if (valueType == null)
+                bBroadcastFwd = AsBoolean(nodeInterface.GetValue("BroadcastFwd"));
+                if (bBroadcastFwd == null)
                 {
                     return null;
                 }
             }
-            return UpdateRoute(bAddRoute, strRouteClass, node2, nodeInterface, nodeNetwork, node, iMetric, "DirectRoute", nodeInterface, text, bAutoSwitchRoute, valueType);
+            return UpdateRoute(bAddRoute, strRouteClass, nodeTable, nodeInterface, nodeNetwork, null, iMetric, "DirectRoute", nodeInterface, strComment, bAutoSwitchRoute, bBroadcastFwd);
         }
         return null;
     }
@@ -644,14 +642,14 @@ internal partial class Module1
         }
         ArrayList autoGeneratedNodes = nodeInterface.AutoGeneratedNodes;
         Node node = null;
-        Node node2 = null;
+        Node nodePrefix = null;
         NodeClass nodeClass = nodeInterface.NS.FindClass("RouterAdvertisement");
         if (nodeClass == null)
         {
             return null;
         }
-        NodeClass nodeClass2 = nodeInterface.NS.FindClass("RA_PrefixInformation");
-        if (nodeClass2 == null)
+        NodeClass ncPrefix = nodeInterface.NS.FindClass("RA_PrefixInformation");
+        if (ncPrefix == null)
         {
             return null;
         }
@@ -660,20 +658,20 @@ internal partial class Module1
             int count = autoGeneratedNodes.Count;
             for (int i = 0; i < count; i++)
             {
-                Node node3 = AsNode(autoGeneratedNodes[i]);
-                if (node3 != null || autoGeneratedNodes[i] == null)
+                Node nodeAuto = AsNode(autoGeneratedNodes[i]);
+                if (nodeAuto != null || autoGeneratedNodes[i] == null)
                 {
-                    if (node3.Class == nodeClass)
+                    if (nodeAuto.Class == nodeClass)
                     {
                         // When disabling, every automatic advertisement of this interface is
                         // deleted; when enabling, the last one found is reused.
                         if (!bAddRA)
                         {
-                            node3.Delete(true, ref error);
+                            nodeAuto.Delete(true, ref error);
                         }
                         else
                         {
-                            node = node3;
+                            node = nodeAuto;
                         }
                     }
                 }
@@ -683,21 +681,21 @@ internal partial class Module1
         {
             return null;
         }
-        bool flag = false;
+        bool bNewRA = false;
         string msg = "Router Advertisement enabled for network prefix {0} over interface {1}.";
-        string text = AsString(nodeInterface.GetValue("Name"));
-        if (text == null)
+        string strInterfaceName = AsString(nodeInterface.GetValue("Name"));
+        if (strInterfaceName == null)
         {
             return null;
         }
-        string text2 = nodeNetworkPrefix.Name;
-        if (text2 == null)
+        string strPrefixName = nodeNetworkPrefix.Name;
+        if (strPrefixName == null)
         {
             return null;
         }
-        string strComment = string.Format(msg, text2, text);
-        string strName = string.Format("{0}_AutoRA", text);
-        string strName2 = string.Format("{0}_AutoPI", text);
+        string strComment = string.Format(msg, strPrefixName, strInterfaceName);
+        string strName = string.Format("{0}_AutoRA", strInterfaceName);
+        string strPrefixInfoName = string.Format("{0}_AutoPI", strInterfaceName);
         if (node == null)
         {
             node = Node.NewNode(nodeClass);
@@ -705,7 +703,7 @@ internal partial class Module1
             {
                 return null;
             }
-            flag = true;
+            bNewRA = true;
         }
         else
         {
@@ -717,19 +715,19 @@ internal partial class Module1
             }
             node.UnlockReadOnly();
             node.BeginEdit();
-            ArrayList autoGeneratedNodes2 = node.AutoGeneratedNodes;
-            if (autoGeneratedNodes2 != null)
+            ArrayList childNodes = node.AutoGeneratedNodes;
+            if (childNodes != null)
             {
-                int count2 = autoGeneratedNodes2.Count;
-                for (int j = 0; j < count2; j++)
+                int childCount = childNodes.Count;
+                for (int j = 0; j < childCount; j++)
                 {
-                    Node node4 = AsNode(autoGeneratedNodes2[j]);
-                    if (node4 != null || autoGeneratedNodes2[j] == null)
+                    Node nodeChild = AsNode(childNodes[j]);
+                    if (nodeChild != null || childNodes[j] == null)
                     {
-                        if (node4.Class == nodeClass2)
+                        if (nodeChild.Class == ncPrefix)
                         {
-                            node4.Delete(true, ref error);
-                            node2 = node4;
+                            nodeChild.Delete(true, ref error);
+                            nodePrefix = nodeChild;
                         }
                     }
                 }
@@ -737,15 +735,15 @@ internal partial class Module1
         }
         // The last prefix child found is deleted and then restored, so the object is kept, but a
         // fresh one is created if none was found.
-        if (node2 != null && node2.State == NodeState.Deleted)
+        if (nodePrefix != null && nodePrefix.State == NodeState.Deleted)
         {
-            node2.UndoDelete(true, true);
+            nodePrefix.UndoDelete(true, true);
         }
         else
         {
-            node2 = Node.NewNode(nodeClass2);
+            nodePrefix = Node.NewNode(ncPrefix);
         }
-        if (node2 == null)
+        if (nodePrefix == null)
         {
             return null;
         }
@@ -753,28 +751,28 @@ internal partial class Module1
         node.SetValue("Interface", nodeInterface);
         node.SetValue("UseGlobalRASettings", true);
         node.SetValue("Comments", strComment);
-        Node node5 = nodeInterface.NS.FindNodeByPath("ARPNDSettings");
-        if (node5 == null)
+        Node nodeARPNDSettings = nodeInterface.NS.FindNodeByPath("ARPNDSettings");
+        if (nodeARPNDSettings == null)
         {
             return null;
         }
-        node2.SetValue("Name", strName2);
-        Node node6 = AsNode(nodeInterface.GetValue("IPv6Network"));
-        if (node6 == null)
+        nodePrefix.SetValue("Name", strPrefixInfoName);
+        Node nodeIPv6Network = AsNode(nodeInterface.GetValue("IPv6Network"));
+        if (nodeIPv6Network == null)
         {
             return null;
         }
-        node2.SetValue("Prefix", node6);
-        node2.SetValue("RAValidLifetime", node5.GetValue("RAValidLifetime"));
-        node2.SetValue("RAPreferredLifetime", node5.GetValue("RAPreferredLifetime"));
-        node2.SetValue("RAOnLinkFlag", node5.GetValue("RAOnLinkFlag"));
-        node2.SetValue("RAAutonomousFlag", node5.GetValue("RAAutonomousFlag"));
+        nodePrefix.SetValue("Prefix", nodeIPv6Network);
+        nodePrefix.SetValue("RAValidLifetime", nodeARPNDSettings.GetValue("RAValidLifetime"));
+        nodePrefix.SetValue("RAPreferredLifetime", nodeARPNDSettings.GetValue("RAPreferredLifetime"));
+        nodePrefix.SetValue("RAOnLinkFlag", nodeARPNDSettings.GetValue("RAOnLinkFlag"));
+        nodePrefix.SetValue("RAAutonomousFlag", nodeARPNDSettings.GetValue("RAAutonomousFlag"));
         // The ownership chain is prefix → advertisement → interface, so the automatic nodes follow
         // their owner.
-        node2.SetAutoGenerated(node);
+        nodePrefix.SetAutoGenerated(node);
         node.SetAutoGenerated(nodeInterface);
         // New advertisements are attached under the root; reused ones only close their edit.
-        if (flag)
+        if (bNewRA)
         {
             if (!nodeInterface.NS.Root.AttachChild(node, ref error))
             {
@@ -785,18 +783,18 @@ internal partial class Module1
         {
             node.EndEdit();
         }
-        if (!node.AttachChild(node2, ref error))
+        if (!node.AttachChild(nodePrefix, ref error))
         {
             return null;
         }
         return node;
     }
 
-    internal static Node FindAddressNode(string strName, NodeSet ns, NodeClass ncIP4Address_)
+    internal static Node FindAddressNode(string strName, NodeSet ns, NodeClass ncIP4Address)
     {
         ListView listView = null;
-        NodeClass nodeClass = ncIP4Address_;
-        if (ncIP4Address_ == null)
+        NodeClass nodeClass = ncIP4Address;
+        if (ncIP4Address == null)
         {
             nodeClass = ns.FindClass("IP4Address");
             if (nodeClass == null)
@@ -844,7 +842,7 @@ internal partial class Module1
         {
             return false;
         }
-        IP4Address iP4Address2 = new IP4Address(iP4Address.High);
+        IP4Address broadcast = new IP4Address(iP4Address.High);
         NodeProperty property = nodeIface.GetProperty("Broadcast");
         if (property == null)
         {
@@ -855,13 +853,13 @@ internal partial class Module1
         // and no write happens when it is already correct.
         if (value != null && (typeof(Node).IsInstanceOfType(value) || value.GetType().IsSubclassOf(typeof(Node))))
         {
-            IP4Address iP4Address3 = (value as Node).GetValue("Address") as IP4Address;
-            if (iP4Address2.CompareTo(iP4Address3) == 0)
+            IP4Address currentBroadcast = (value as Node).GetValue("Address") as IP4Address;
+            if (broadcast.CompareTo(currentBroadcast) == 0)
             {
                 return false;
             }
         }
-        else if (!IsNullOrDBNull(value) && value.ToString().Equals(iP4Address2.ToString()))
+        else if (!IsNullOrDBNull(value) && value.ToString().Equals(broadcast.ToString()))
         {
             return false;
         }
@@ -871,7 +869,7 @@ internal partial class Module1
         {
             nodeIface.BeginEdit();
         }
-        property.SetValue(iP4Address2.ToString());
+        property.SetValue(broadcast.ToString());
         return true;
     }
 
@@ -1046,22 +1044,20 @@ internal partial class Module1
 
     internal unsafe static void UpdatePPPClientAddresses(Node nodePPPClient, sbyte* pszClientType)
     {
-        bool flag = true;
-        string text = AsString(nodePPPClient.GetValue("Name"));
-        if (text != null)
+        string strName = AsString(nodePPPClient.GetValue("Name"));
+        if (strName != null)
         {
             NodeClass nodeClass = nodePPPClient.NS.Schemas.FindClassIgnoreCondition("IP4Address");
             if (nodeClass != null)
             {
                 // The client type is read as a null-terminated 8-bit string, so the pointer must
                 // point at terminated memory.
-                object obj = new string(pszClientType);
-                string value = string.Format("{0} client {1}.", obj, text);
+                string strClient = string.Format("{0} client {1}.", new string(pszClientType), strName);
                 // The first {0} is left open here and filled in per address by
                 // UpdatePPPClientAddressReferences, for example "IP address received from ...
                 // client X.".
-                string text2 = "{0} received from " + value;
-                UpdatePPPClientAddressReferences(nodePPPClient, text2, nodeClass);
+                string strCommentFormat = "{0} received from " + strClient;
+                UpdatePPPClientAddressReferences(nodePPPClient, strCommentFormat, nodeClass);
                 // When the client is in edit mode the edit is only closed here and the route
                 // update is skipped; it happens on a later call made outside edit mode.
                 if (nodePPPClient.EditMode)
@@ -1070,22 +1066,21 @@ internal partial class Module1
                 }
                 else
                 {
-                    ValueType valueType = AsBoolean(nodePPPClient.GetValue("AutoInterfaceNetworkRoute"));
-                    if (valueType != null)
+                    ValueType bAutoRoute = AsBoolean(nodePPPClient.GetValue("AutoInterfaceNetworkRoute"));
+                    if (bAutoRoute != null)
                     {
-                        Node node = AsNode(nodePPPClient.GetValue("Network"));
-                        if (node != null)
+                        Node nodeNetwork = AsNode(nodePPPClient.GetValue("Network"));
+                        if (nodeNetwork != null)
                         {
-                            ValueType valueType2 = AsInt32(nodePPPClient.GetValue("Metric"));
-                            if (valueType2 != null)
+                            ValueType iMetric = AsInt32(nodePPPClient.GetValue("Metric"));
+                            if (iMetric != null)
                             {
-                                Node node2 = FindMainRoutingTable(nodePPPClient.NS);
-                                if (node2 != null)
+                                Node nodeRoutingTable = FindMainRoutingTable(nodePPPClient.NS);
+                                if (nodeRoutingTable != null)
                                 {
                                     // Turns the boxed route flag into an add or remove request:
                                     // true adds the direct route, false removes it.
-                                    byte b = (byte)(((bool)valueType == flag) ? 1 : 0);
-                                    UpdateDirectRoute(b != 0, "Route", node2, nodePPPClient, node, valueType2, null);
+                                    UpdateDirectRoute((bool)bAutoRoute, "Route", nodeRoutingTable, nodePPPClient, nodeNetwork, iMetric, null);
                                 }
                             }
                         }
@@ -1120,15 +1115,15 @@ internal partial class Module1
                     ((NodeView)listView).ShowDisabled = false;
                     ((NodeView)listView).ShowDeleted = false;
                     ((NodeView)listView).InitView();
-                    for (int num = 0; num < listView.Count; num++)
+                    for (int i = 0; i < listView.Count; i++)
                     {
-                        Node node = listView[num];
+                        Node node = listView[i];
                         if (node != null)
                         {
-                            Node node2 = AsNode(node.GetValue("EthernetDevice"));
-                            if (node2 != null)
+                            Node nodeDevice = AsNode(node.GetValue("EthernetDevice"));
+                            if (nodeDevice != null)
                             {
-                                UpdateHAEthernetDevice(node2);
+                                UpdateHAEthernetDevice(nodeDevice);
                             }
                         }
                     }
@@ -1181,7 +1176,7 @@ internal partial class Module1
         {
             return true;
         }
-        string text = "0.0.0.0";
+        string strNoAddress = "0.0.0.0";
         // When DHCP is off, the broadcast address is worked out from the network again, and the
         // automatic broadcast object is deleted only if it still holds 0.0.0.0.
         if (!bDHCPEnabled)
@@ -1190,20 +1185,20 @@ internal partial class Module1
             {
                 nodeIf.EndEdit();
             }
-            DeleteAutoAddress(nodeIf, "_br", text, nodeClass);
+            DeleteAutoAddress(nodeIf, "_br", strNoAddress, nodeClass);
         }
         else
         {
-            string text3 = "0.0.0.0/0";
-            string text2 = "{0} for interface " + strName + ".";
-            UpdateIP4AddressReference(nodeIf, "IP", "_ip", string.Format(text2, "IP address"), text, nodeClass);
+            string strAnyNet = "0.0.0.0/0";
+            string strCommentFormat = "{0} for interface " + strName + ".";
+            UpdateIP4AddressReference(nodeIf, "IP", "_ip", string.Format(strCommentFormat, "IP address"), strNoAddress, nodeClass);
             // The network suffix has no underscore ("net") while the others do; changing it breaks
             // lookups of objects already named this way.
-            UpdateIP4AddressReference(nodeIf, "Network", "net", string.Format(text2, "Network"), text3, nodeClass);
-            UpdateIP4AddressReference(nodeIf, "Broadcast", "_br", string.Format(text2, "Broadcast address"), text, nodeClass);
-            UpdateIP4AddressReference(nodeIf, "DefaultGateway", "_gw", string.Format(text2, "Default gateway"), text, nodeClass);
-            UpdateIP4AddressReference(nodeIf, "DHCPDNS1", "_dns1", string.Format(text2, "Primary DNS server"), text, nodeClass);
-            UpdateIP4AddressReference(nodeIf, "DHCPDNS2", "_dns2", string.Format(text2, "Secondary DNS server"), text, nodeClass);
+            UpdateIP4AddressReference(nodeIf, "Network", "net", string.Format(strCommentFormat, "Network"), strAnyNet, nodeClass);
+            UpdateIP4AddressReference(nodeIf, "Broadcast", "_br", string.Format(strCommentFormat, "Broadcast address"), strNoAddress, nodeClass);
+            UpdateIP4AddressReference(nodeIf, "DefaultGateway", "_gw", string.Format(strCommentFormat, "Default gateway"), strNoAddress, nodeClass);
+            UpdateIP4AddressReference(nodeIf, "DHCPDNS1", "_dns1", string.Format(strCommentFormat, "Primary DNS server"), strNoAddress, nodeClass);
+            UpdateIP4AddressReference(nodeIf, "DHCPDNS2", "_dns2", string.Format(strCommentFormat, "Secondary DNS server"), strNoAddress, nodeClass);
             // An interface still in edit mode is committed and true is returned without touching
             // global DNS.
             if (nodeIf.EditMode)
@@ -1212,38 +1207,37 @@ internal partial class Module1
                 return true;
             }
             NodeSet nS = nodeIf.NS;
-            Node node;
+            Node nodeDNS;
             if (nS == null)
             {
-                node = null;
+                nodeDNS = null;
             }
             else
             {
-                node = nS.FindNodeByPath("DNS");
+                nodeDNS = nS.FindNodeByPath("DNS");
             }
-            Node node2 = node;
-            if (node2 == null)
+            if (nodeDNS == null)
             {
                 return true;
             }
             // Global DNS servers are filled from DHCP only when both are empty, so servers set by
             // the user are never replaced.
-            if (IsNullOrDBNull(node2.GetValue("DNSServer1")) && IsNullOrDBNull(node2.GetValue("DNSServer2")))
+            if (IsNullOrDBNull(nodeDNS.GetValue("DNSServer1")) && IsNullOrDBNull(nodeDNS.GetValue("DNSServer2")))
             {
-                Node node3 = AsNode(nodeIf.GetValue("DHCPDNS1"));
-                Node value = AsNode(nodeIf.GetValue("DHCPDNS2"));
-                if (node3 != null && value != null)
+                Node nodeDNS1 = AsNode(nodeIf.GetValue("DHCPDNS1"));
+                Node nodeDNS2 = AsNode(nodeIf.GetValue("DHCPDNS2"));
+                if (nodeDNS1 != null && nodeDNS2 != null)
                 {
-                    bool editMode = node2.EditMode;
+                    bool editMode = nodeDNS.EditMode;
                     if (!editMode)
                     {
-                        node2.BeginEdit();
+                        nodeDNS.BeginEdit();
                     }
-                    node2.SetValue("DNSServer1", node3);
-                    node2.SetValue("DNSServer2", value);
+                    nodeDNS.SetValue("DNSServer1", nodeDNS1);
+                    nodeDNS.SetValue("DNSServer2", nodeDNS2);
                     if (!editMode)
                     {
-                        node2.EndEdit();
+                        nodeDNS.EndEdit();
                     }
                 }
                 else
@@ -1265,49 +1259,48 @@ internal partial class Module1
         {
             return true;
         }
-        string text = "::";
+        string strNoAddress = "::";
         if (bDHCPv6Enabled)
         {
-            string text2 = "{0} for interface " + strName + ".";
-            UpdateIP6AddressReference(nodeIf, "IPv6IP", "_ip6", string.Format(text2, "IPv6 address"), text, null, nodeClass);
-            UpdateIP6AddressReference(nodeIf, "DHCPv6DNS1", "_dns6_1", string.Format(text2, "Primary IPv6 DNS server"), text, null, nodeClass);
-            UpdateIP6AddressReference(nodeIf, "DHCPv6DNS2", "_dns6_2", string.Format(text2, "Secondary IPv6 DNS server"), text, null, nodeClass);
+            string strCommentFormat = "{0} for interface " + strName + ".";
+            UpdateIP6AddressReference(nodeIf, "IPv6IP", "_ip6", string.Format(strCommentFormat, "IPv6 address"), strNoAddress, null, nodeClass);
+            UpdateIP6AddressReference(nodeIf, "DHCPv6DNS1", "_dns6_1", string.Format(strCommentFormat, "Primary IPv6 DNS server"), strNoAddress, null, nodeClass);
+            UpdateIP6AddressReference(nodeIf, "DHCPv6DNS2", "_dns6_2", string.Format(strCommentFormat, "Secondary IPv6 DNS server"), strNoAddress, null, nodeClass);
             if (nodeIf.EditMode)
             {
                 nodeIf.EndEdit();
                 return true;
             }
             NodeSet nS = nodeIf.NS;
-            Node node;
+            Node nodeDNS;
             if (nS == null)
             {
-                node = null;
+                nodeDNS = null;
             }
             else
             {
-                node = nS.FindNodeByPath("DNS");
+                nodeDNS = nS.FindNodeByPath("DNS");
             }
-            Node node2 = node;
-            if (node2 == null)
+            if (nodeDNS == null)
             {
                 return true;
             }
-            if (IsNullOrDBNull(node2.GetValue("IP6DNSServer1")) && IsNullOrDBNull(node2.GetValue("IP6DNSServer2")))
+            if (IsNullOrDBNull(nodeDNS.GetValue("IP6DNSServer1")) && IsNullOrDBNull(nodeDNS.GetValue("IP6DNSServer2")))
             {
-                Node node3 = AsNode(nodeIf.GetValue("DHCPv6DNS1"));
-                Node value = AsNode(nodeIf.GetValue("DHCPv6DNS2"));
-                if (node3 != null && value != null)
+                Node nodeDNS1 = AsNode(nodeIf.GetValue("DHCPv6DNS1"));
+                Node nodeDNS2 = AsNode(nodeIf.GetValue("DHCPv6DNS2"));
+                if (nodeDNS1 != null && nodeDNS2 != null)
                 {
-                    bool editMode = node2.EditMode;
+                    bool editMode = nodeDNS.EditMode;
                     if (!editMode)
                     {
-                        node2.BeginEdit();
+                        nodeDNS.BeginEdit();
                     }
-                    node2.SetValue("IP6DNSServer1", node3);
-                    node2.SetValue("IP6DNSServer2", value);
+                    nodeDNS.SetValue("IP6DNSServer1", nodeDNS1);
+                    nodeDNS.SetValue("IP6DNSServer2", nodeDNS2);
                     if (!editMode)
                     {
-                        node2.EndEdit();
+                        nodeDNS.EndEdit();
                     }
                 }
                 else
@@ -1327,29 +1320,29 @@ internal partial class Module1
         {
             return true;
         }
-        string text = "::";
-        string text2 = "::/0";
-        string text3 = "{0} for interface " + strName + ".";
+        string strNoAddress = "::";
+        string strAnyNet = "::/0";
+        string strCommentFormat = "{0} for interface " + strName + ".";
         // With DHCPv6 off and automatic addressing on, a network only added by reference is copied
         // into an automatic "_net6" object with the same address.
         if (!bDHCPv6Enabled && bAutoIPv6IP)
         {
-            UpdateIP6AddressReference(nodeIf, "IPv6IP", "_ip6", string.Format(text3, "IPv6 address"), text, null, nodeClass);
+            UpdateIP6AddressReference(nodeIf, "IPv6IP", "_ip6", string.Format(strCommentFormat, "IPv6 address"), strNoAddress, null, nodeClass);
             Node node = AsNode(nodeIf.GetValue("IPv6Network"));
             // With no IPv6 network node there is nothing to copy.
             NodeProperty property = node == null ? null : node.GetProperty("Address");
             if (property != null && node.IsAddedByRef)
             {
-                string text6 = property.GetValue().ToString();
-                UpdateIP6AddressReference(nodeIf, "IPv6Network", "_net6", string.Format(text3, "IPv6 network"), null, text6, nodeClass);
+                string strNetworkAddress = property.GetValue().ToString();
+                UpdateIP6AddressReference(nodeIf, "IPv6Network", "_net6", string.Format(strCommentFormat, "IPv6 network"), null, strNetworkAddress, nodeClass);
             }
         }
         // Router discovery makes the network "::/0" and the gateway "::"; this runs after the step
         // above and can overwrite it.
         if (bRouterDiscovery)
         {
-            UpdateIP6AddressReference(nodeIf, "IPv6Network", "_net6", string.Format(text3, "IPv6 network"), text2, null, nodeClass);
-            UpdateIP6AddressReference(nodeIf, "IPv6DefaultGateway", "_gw6", string.Format(text3, "IPv6 default gateway"), text, null, nodeClass);
+            UpdateIP6AddressReference(nodeIf, "IPv6Network", "_net6", string.Format(strCommentFormat, "IPv6 network"), strAnyNet, null, nodeClass);
+            UpdateIP6AddressReference(nodeIf, "IPv6DefaultGateway", "_gw6", string.Format(strCommentFormat, "IPv6 default gateway"), strNoAddress, null, nodeClass);
         }
         return false;
     }
@@ -1360,7 +1353,7 @@ internal partial class Module1
         // Numbering starts at 1 and is shared by both passes: all Ethernet interfaces first, then
         // every other interface, with Ethernet and DefaultInterface left out of the second pass.
         // After three Ethernet and two other interfaces the counter ends at 6.
-        uint num = 1u;
+        uint nextIndex = 1u;
         NodeSet nS = node.NS;
         NodeClass nodeClass = nS.FindClass("Ethernet");
         if (nodeClass == null)
@@ -1377,10 +1370,10 @@ internal partial class Module1
         int count = listView.Count;
         for (int i = 0; i < count; i++)
         {
-            Node node2 = AsNode(listView[i]);
-            if (node2 != null || listView[i] == null)
+            Node nodeEthernet = AsNode(listView[i]);
+            if (nodeEthernet != null || listView[i] == null)
             {
-                NodeProperty property = node2.GetProperty("SNMPIndex");
+                NodeProperty property = nodeEthernet.GetProperty("SNMPIndex");
                 if (property == null)
                 {
                     // Returns 0 as soon as one interface lacks the property, so interfaces already
@@ -1390,13 +1383,11 @@ internal partial class Module1
                 }
                 // Index properties are read-only, so each is opened for the single write and
                 // locked again right after it.
-                node2.BeginEditReadOnly();
+                nodeEthernet.BeginEditReadOnly();
                 property.ReadOnly = false;
-                uint value = num;
-                num += 1u;
-                property.SetValue((int)value);
+                property.SetValue((int)nextIndex++);
                 property.ReadOnly = true;
-                node2.EndEdit();
+                nodeEthernet.EndEdit();
             }
         }
         listView.Dispose();
@@ -1412,51 +1403,49 @@ internal partial class Module1
         }
         ((NodeView)listView).AddNodeClassFilter(nodeClass, true);
         ((NodeView)listView).InitView();
-        int count2 = listView.Count;
-        for (int j = 0; j < count2; j++)
+        count = listView.Count;
+        for (int i = 0; i < count; i++)
         {
-            Node node3 = AsNode(listView[j]);
-            if (node3 != null || listView[j] == null)
+            Node nodeInterface = AsNode(listView[i]);
+            if (nodeInterface != null || listView[i] == null)
             {
-                if (!node3.Class.Name.Equals("Ethernet") && !node3.Class.Name.Equals("DefaultInterface"))
+                if (!nodeInterface.Class.Name.Equals("Ethernet") && !nodeInterface.Class.Name.Equals("DefaultInterface"))
                 {
-                    NodeProperty property2 = node3.GetProperty("SNMPIndex");
-                    if (property2 == null)
+                    NodeProperty propertyIndex = nodeInterface.GetProperty("SNMPIndex");
+                    if (propertyIndex == null)
                     {
                         listView.Dispose();
                         return 0;
                     }
-                    node3.BeginEditReadOnly();
-                    property2.ReadOnly = false;
-                    uint value2 = num;
-                    num += 1u;
-                    property2.SetValue((int)value2);
-                    property2.ReadOnly = true;
-                    node3.EndEdit();
+                    nodeInterface.BeginEditReadOnly();
+                    propertyIndex.ReadOnly = false;
+                    propertyIndex.SetValue((int)nextIndex++);
+                    propertyIndex.ReadOnly = true;
+                    nodeInterface.EndEdit();
                 }
             }
         }
         listView.Dispose();
-        Node node4 = nS.FindNodeByPath("Device");
-        if (node4 == null)
+        Node nodeDevice = nS.FindNodeByPath("Device");
+        if (nodeDevice == null)
         {
             return 0;
         }
-        NodeProperty property3 = node4.GetProperty("NextSNMPIfIndex");
-        if (property3 == null)
+        NodeProperty propertyNextIndex = nodeDevice.GetProperty("NextSNMPIfIndex");
+        if (propertyNextIndex == null)
         {
             return 0;
         }
-        node4.UnlockReadOnly();
-        node4.BeginEdit();
-        property3.ReadOnly = false;
+        nodeDevice.UnlockReadOnly();
+        nodeDevice.BeginEdit();
+        propertyNextIndex.ReadOnly = false;
         // Stores the next free index, one past the last one assigned, so interfaces added later
         // continue the sequence.
-        property3.SetValue((int)num);
-        property3.EndEdit();
-        property3.ReadOnly = true;
-        node4.EndEdit();
-        node4.LockReadOnly();
+        propertyNextIndex.SetValue((int)nextIndex);
+        propertyNextIndex.EndEdit();
+        propertyNextIndex.ReadOnly = true;
+        nodeDevice.EndEdit();
+        nodeDevice.LockReadOnly();
         // Returns 1 only when both passes and the device update have finished.
         return 1;
     }
@@ -1491,13 +1480,13 @@ internal partial class Module1
         }
         for (int i = 0; i < listView.Count; i++)
         {
-            Node node2 = listView[i];
+            Node nodeAggregation = listView[i];
             // The aggregation held in suppressLinkAggregationLookup is skipped. Disabled aggregations
             // never count.
-            if (node2 != null && node2 != suppressLinkAggregationLookup && !node2.IsDisabled() && node2.GetProperty("Members").GetAllReferences(NodeVersion.High).Contains(node))
+            if (nodeAggregation != null && nodeAggregation != suppressLinkAggregationLookup && !nodeAggregation.IsDisabled() && nodeAggregation.GetProperty("Members").GetAllReferences(NodeVersion.High).Contains(node))
             {
                 ((IDisposable)listView).Dispose();
-                return node2;
+                return nodeAggregation;
             }
         }
         ((IDisposable)listView).Dispose();
