@@ -211,9 +211,8 @@ class NCH_Ethernet : NodeClassHelper
             }
         }
 
-        byte nDHCP = (byte)(bDHCP == true ? 1 : 0);
         // When the DHCP queue takes the interface, static route handling stops here.
-        if (Module1.UpdateDHCPAddresses(nodeEthernet, slInterfaceName, (nDHCP != 0)))
+        if (Module1.UpdateDHCPAddresses(nodeEthernet, slInterfaceName, bDHCP == true))
             return;
 
         NodeClass ncIP4 = nodeEthernet.NS.Schemas.FindClassIgnoreCondition("IP4Address");
@@ -224,14 +223,12 @@ class NCH_Ethernet : NodeClassHelper
         if (nodeIntfListIP4 == null)
             return;
 
-        byte nAutoSwitch = (byte)(bAutoSwitch==true?1:0);
-        Module1.UpdateDirectRoute(nAutoSwitch!=0, "SwitchRoute", 
+        Module1.UpdateDirectRoute(bAutoSwitch == true, "SwitchRoute", 
             nodeIntfListIP4, nodeEthernet, nodeNetwork, nMetric, bAutoSwitch);
 
         // The interface network route is only made when the switch route is off, so the two never
         // both exist for one interface.
-        byte nIntflNetwork = ((bAutoSwitch!=true && bAutoNet==true)?(byte)1:(byte)0);
-        Module1.UpdateDirectRoute(nIntflNetwork!=0, "Route", 
+        Module1.UpdateDirectRoute(bAutoSwitch != true && bAutoNet == true, "Route", 
             nodeIntfListIP4, nodeEthernet, nodeNetwork, nMetric, bAutoSwitch);
 
         Node _nodeNetInNetlist = Module1.FindAddressNode("all-nets", nodeEthernet.NS, ncIP4);
@@ -239,8 +236,7 @@ class NCH_Ethernet : NodeClassHelper
             return;
         // The default route needs both the flag and a gateway; with no gateway any existing entry
         // is removed.
-        byte nAutoDef = ((bAutoDef==true && nodeDef!=null)?(byte)1:(byte)0);
-        Module1.UpdateDefaultRoute(nAutoDef!=0, "Route", 
+        Module1.UpdateDefaultRoute(bAutoDef == true && nodeDef != null, "Route", 
             nodeIntfListIP4, nodeEthernet, nodeDef, _nodeNetInNetlist, nMetric);
 
 
@@ -274,8 +270,7 @@ class NCH_Ethernet : NodeClassHelper
         bool? _dhcp6enabled = (bool?)Module1.AsBoolean(nodeEthernet.GetValue("DHCPv6Enabled"));
         if (_dhcp6enabled == null) return;
 
-        byte _chhcp6 = (byte)((_dhcp6enabled==true)?1:0);
-        if (Module1.UpdateDHCPv6Addresses(nodeEthernet, slInterfaceName, (_chhcp6 != 0)))
+        if (Module1.UpdateDHCPv6Addresses(nodeEthernet, slInterfaceName, _dhcp6enabled == true))
             return;
 
         //// SLAAC + RA
@@ -287,12 +282,9 @@ class NCH_Ethernet : NodeClassHelper
         _useRA = (bool?)Module1.AsBoolean(nodeEthernet.GetValue("RouterDiscovery"));
         if (_useRA == null) return;
 
-        byte _ch_alla = (byte)((_useAlla==true)?1:0);
-        byte _ch_ra = (byte)((_useRA==true)?1:0);
-        _chhcp6 = (byte)((_dhcp6enabled==true)?1:0);
         // When the SLAAC and router discovery queue takes the interface, no static IPv6 routes are
         // written.
-        if (Module1.UpdateIPv6AutoAddresses(nodeEthernet, slInterfaceName, (_chhcp6 != 0), (_ch_ra != 0), (_ch_alla != 0)))
+        if (Module1.UpdateIPv6AutoAddresses(nodeEthernet, slInterfaceName, _dhcp6enabled == true, _useRA == true, _useAlla == true))
             return;
 
         Node _nodeIPv6 = Module1.AsNode(nodeEthernet.GetValue("IPv6Network"));
@@ -302,21 +294,17 @@ class NCH_Ethernet : NodeClassHelper
         Node _nodedefIPv6 = Module1.AsNode(nodeEthernet.GetValue("IPv6DefaultGateway"));
         
         // Unlike IPv4, the IPv6 network route ignores the switch-route setting.
-        byte _nwIPv6_autosw_updateroute = (byte)((bAutoNet==true)?1:0);
-        Module1.UpdateDirectRoute(_nwIPv6_autosw_updateroute != 0, "Route6",
+        Module1.UpdateDirectRoute(bAutoNet == true, "Route6",
             nodeIntfListIP4, nodeEthernet, _nodeIPv6, nMetric, null);
 
-        byte  _nAuotSwIPv6Route = ((bAutoDef==true && _nodedefIPv6!=null)?(byte)1:(byte)0);
-        Module1.UpdateDefaultRoute(_nAuotSwIPv6Route != 0, "Route6",
+        Module1.UpdateDefaultRoute(bAutoDef == true && _nodedefIPv6 != null, "Route6",
             nodeIntfListIP4, nodeEthernet, _nodedefIPv6, _nodeNetIPv6InNetlist, nMetric);
 
         bool? _useRouteAdvertisement;
         _useRouteAdvertisement = (bool?)Module1.AsBoolean(nodeEthernet.GetValue("EnableRouterAdvertisement"));
         if (_useRouteAdvertisement == null) return;
-        
-        byte _useRouteAdvertisement_bool = (byte)((_useRouteAdvertisement==true)?1:0);
 
-        Module1.UpdateRouterAdvertisement(_useRouteAdvertisement_bool != 0, nodeEthernet, _nodeIPv6);
+        Module1.UpdateRouterAdvertisement(_useRouteAdvertisement == true, nodeEthernet, _nodeIPv6);
     }
 
     /// <summary>

@@ -34,8 +34,7 @@ class NCH_GRETunnel : NodeClassHelper
 		
 		// With the flag off, any existing automatic route for the tunnel is removed rather than
 		// left behind.
-		byte r = (bAutoNet == true) ? (byte)1 : (byte)0;
-		Module1.UpdateDirectRoute(r!=0, 
+		Module1.UpdateDirectRoute(bAutoNet == true, 
 			"Route", 
 			nodeIntfList, nodeGRETunnel, nodeNetwork, nMetric, null);
 	}

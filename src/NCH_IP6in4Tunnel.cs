@@ -33,8 +33,7 @@ class NCH_IP6in4Tunnel : NodeClassHelper
 		if(nodeIntfList == null) return;
 		
 		// The route goes into the IPv6 table, since the tunnel carries IPv6 over IPv4.
-		byte a = (bAutoNet == true) ? (byte)1 : (byte)0;
-		Module1.UpdateDirectRoute(a!=0,
+		Module1.UpdateDirectRoute(bAutoNet == true,
 			"Route6", 
 			nodeIntfList, node6in4Tunnel, nodeNetwork, nMetric, null);
 	}

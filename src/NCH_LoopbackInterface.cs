@@ -32,8 +32,7 @@ class NCH_LoopbackInterface : NodeClassHelper
 		Node nodeIntfList = Module1.FindMainRoutingTable(nodeLoopBack.NS);
 		if(nodeIntfList == null) return;
 
-		byte s = (bAutoNet == true) ? (byte)1 : (byte)0;
-		Module1.UpdateDirectRoute(s!=0, "Route", 
+		Module1.UpdateDirectRoute(bAutoNet == true, "Route", 
 			nodeIntfList, nodeLoopBack, nodeNetwork, nMetric, null);
 
 		////////

@@ -33,10 +33,7 @@ class NCH_VLAN : NodeClassHelper
 		
 		bool? bDHCP = (bool?)Module1.AsBoolean(nodeVLAN.GetValue("DHCPEnabled"));
 		if(bDHCP == null) return;
-		byte r;
-		if(true == bDHCP) r = 1;
-		else r = 0;
-		if(Module1.UpdateDHCPAddresses(nodeVLAN, slName, (r != 0))) return;
+		if(Module1.UpdateDHCPAddresses(nodeVLAN, slName, bDHCP == true)) return;
 		
 		Node nodeNetwork = Module1.AsNode(nodeVLAN.GetValue("Network"));
 			
@@ -59,23 +56,17 @@ class NCH_VLAN : NodeClassHelper
 		Node nodeIntfList = Module1.FindMainRoutingTable(nodeVLAN.NS);
 		if(nodeIntfList == null) return;
 		
-		byte s = (byte)(bAutoSwitch == true?1:0);
-		Module1.UpdateDirectRoute(s != 0, "SwitchRoute", nodeIntfList, nodeVLAN, nodeNetwork,  nMetric, bAutoSwitch);
+		Module1.UpdateDirectRoute(bAutoSwitch == true, "SwitchRoute", nodeIntfList, nodeVLAN, nodeNetwork,  nMetric, bAutoSwitch);
 
 		// The interface network route is only made while the switch route is off, so both are
 		// never present.
-		bool t = bAutoSwitch != true && bAutoNet == true;
-		if(t == true) s = 1;
-		else s = 0;
-		Module1.UpdateDirectRoute(s != 0, "Route", nodeIntfList, nodeVLAN, nodeNetwork,  nMetric, bAutoSwitch);
+		Module1.UpdateDirectRoute(bAutoSwitch != true && bAutoNet == true, "Route", nodeIntfList, nodeVLAN, nodeNetwork,  nMetric, bAutoSwitch);
 
 		// Unlike Ethernet, the all-nets lookup here passes no address class.
 		Node _nodeNetInNetlist = Module1.FindAddressNode("all-nets", nodeVLAN.NS, null);
 		if(_nodeNetInNetlist == null) return;
 
-		if(bAutoDef == true && nodeDef != null) s = 1;
-		else s = 0;
-		Module1.UpdateDefaultRoute(s != 0, "Route", 
+		Module1.UpdateDefaultRoute(bAutoDef == true && nodeDef != null, "Route", 
 			nodeIntfList, nodeVLAN,  nodeDef,
 			_nodeNetInNetlist, nMetric);
 
@@ -108,8 +99,7 @@ class NCH_VLAN : NodeClassHelper
 		bool? _dhcp6enabled = (bool?)Module1.AsBoolean(nodeVLAN.GetValue("DHCPv6Enabled"));
 		if(_dhcp6enabled == null) return;
 
-		byte _chhcp6 = (byte)((_dhcp6enabled==true)?1:0);
-		if(Module1.UpdateDHCPv6Addresses(nodeVLAN, slName, (_chhcp6 != 0)))
+		if(Module1.UpdateDHCPv6Addresses(nodeVLAN, slName, _dhcp6enabled == true))
 			return;
 
 		bool? _useAlla;
@@ -120,10 +110,7 @@ class NCH_VLAN : NodeClassHelper
 		_useRA = (bool?)Module1.AsBoolean(nodeVLAN.GetValue("RouterDiscovery"));
 		if(_useRA == null) return;
 		
-		byte _ch_alla = (byte)((_useAlla==true)?1:0);
-		byte _ch_ra = (byte)((_useRA==true)?1:0);
-		_chhcp6 = (byte)((_dhcp6enabled==true)?1:0);
-		if(Module1.UpdateIPv6AutoAddresses(nodeVLAN, slName, (_chhcp6 != 0), (_ch_ra != 0), (_ch_alla != 0)))
+		if(Module1.UpdateIPv6AutoAddresses(nodeVLAN, slName, _dhcp6enabled == true, _useRA == true, _useAlla == true))
 			return;
 
 		Node _nodeIPv6 = Module1.AsNode(nodeVLAN.GetValue("IPv6Network"));
@@ -131,22 +118,18 @@ class NCH_VLAN : NodeClassHelper
 
 		Node _nodedefIPv6 = Module1.AsNode(nodeVLAN.GetValue("IPv6DefaultGateway"));
 
-		byte _nwIPv6_autosw_updateroute = (byte)((bAutoNet==true)?1:0);
 		// The IPv6 network route depends only on the auto network flag.
-		Module1.UpdateDirectRoute(_nwIPv6_autosw_updateroute!=0, "Route6",
+		Module1.UpdateDirectRoute(bAutoNet == true, "Route6",
 			nodeIntfList, nodeVLAN, _nodeIPv6, nMetric, bAutoSwitch);
 
-		byte _nAuotSwIPv6Route = ((bAutoDef==true && _nodedefIPv6!=null)?(byte)1:(byte)0);
-		Module1.UpdateDefaultRoute(_nAuotSwIPv6Route!=0, "Route6",
+		Module1.UpdateDefaultRoute(bAutoDef == true && _nodedefIPv6 != null, "Route6",
 			nodeIntfList, nodeVLAN, _nodedefIPv6, _nodeNetIPv6InNetlist, nMetric);
 
 		bool? _useRouteAdvertisement;
 		_useRouteAdvertisement = (bool?)Module1.AsBoolean(nodeVLAN.GetValue("EnableRouterAdvertisement"));
 		if(_useRouteAdvertisement == null) return;
-		
-		byte _useRouteAdvertisement_bool = (byte)((_useRouteAdvertisement==true)?1:0);
 
-		Module1.UpdateRouterAdvertisement(_useRouteAdvertisement_bool != 0, nodeVLAN, _nodeIPv6);
+		Module1.UpdateRouterAdvertisement(_useRouteAdvertisement == true, nodeVLAN, _nodeIPv6);
 	}
 	
 }
